@@ -1,0 +1,4 @@
+namespace Linker.CustomControls
+{
+    public delegate void SelectedTabPageChangeEventHandler(object sender, TabPageChangeEventArgs e);
+}
