@@ -582,6 +582,8 @@ namespace LinkerUserSettings
 
             try
             {
+                command.CommandText = "CREATE TABLE IF NOT EXISTS [UserAppSettings] (UserAppSettings_Blob BLOB)";
+                command.ExecuteNonQuery();
                 command.Parameters.Add("@param1", DbType.Binary).Value = bytes;
                 command.CommandText = "INSERT INTO [UserAppSettings] (UserAppSettings_Blob) VALUES (@param1)";
                 

@@ -35,7 +35,7 @@ namespace LinkerUtil
 
         public static string ApplicationName
         {
-            get { return "LinkerUtil"; }
+            get { return "Linker"; }
         }
 
         public static bool IsLicenseValid
