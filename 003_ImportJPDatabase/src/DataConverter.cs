@@ -169,7 +169,7 @@ namespace ImportJPDatabase
             {
                 if (jpFolders == true)
                 {
-                    sqliteCommand.CommandText = "CREATE TABLE [Folders] "
+                    sqliteCommand.CommandText = "CREATE TABLE IF NOT EXISTS [Folders] "
                     + "([FolderID] INTEGER PRIMARY KEY AUTOINCREMENT NOT NULL,"
                     + "[Name] TEXT NOT NULL,"
                     + "[Path] TEXT UNIQUE NOT NULL,"
@@ -183,7 +183,7 @@ namespace ImportJPDatabase
 
                 if (shortcuts == true)
                 {
-                    sqliteCommand.CommandText = "CREATE TABLE [Shortcuts] "
+                    sqliteCommand.CommandText = "CREATE TABLE IF NOT EXISTS [Shortcuts] "
                     + "([ShortcutID] INTEGER PRIMARY KEY AUTOINCREMENT NOT NULL,"
                     + " [Type] TEXT NOT NULL,"
                     + " [Name] TEXT NOT NULL,"
@@ -199,7 +199,7 @@ namespace ImportJPDatabase
 
                 if (watchedFolders == true)
                 {
-                    sqliteCommand.CommandText = "CREATE TABLE [WatchedFolders] "
+                    sqliteCommand.CommandText = "CREATE TABLE IF NOT EXISTS [WatchedFolders] "
                     + "([FolderID] INTEGER PRIMARY KEY AUTOINCREMENT NOT NULL UNIQUE ,"
                     + " [FolderPath] TEXT,"
                     + " [NetworkPath] TEXT,"
@@ -363,7 +363,7 @@ namespace ImportJPDatabase
                     {
                         //ShortcutID dataReader[0]; Type dataReader[1]; Name dataReader[2]; TargetPath dataReader[3]; FolderPath dataReader[4]; 
                         //IsHighPriority dataReader[5]; IsNetworkTarget dataReader[6]; Note dataReader[7]; Tags dataReader[8]; GUID dataReader[9];
-                        sc = new Shortcut(dataReader[2].ToString(), dataReader[3].ToString(), (bool)dataReader[5], (bool)dataReader[6], dataReader[7].ToString(), dataReader[8].ToString(), dataReader[9].ToString());
+                        sc = new Shortcut(dataReader[2].ToString(), dataReader[3].ToString(), bool.Parse(dataReader[5].ToString()), bool.Parse(dataReader[6].ToString()), dataReader[7].ToString(), dataReader[8].ToString(), dataReader[9].ToString());
                         targetDatabase.InboxItems.Shortcuts.Add(sc);
                     };
                 }
@@ -375,7 +375,7 @@ namespace ImportJPDatabase
                 {
                     if (dataReader.FieldCount > 0)
                     {
-                        sc = new Shortcut(dataReader[2].ToString(), dataReader[3].ToString(), (bool)dataReader[5], (bool)dataReader[6], dataReader[7].ToString(), dataReader[8].ToString(), dataReader[9].ToString());
+                        sc = new Shortcut(dataReader[2].ToString(), dataReader[3].ToString(), bool.Parse(dataReader[5].ToString()), bool.Parse(dataReader[6].ToString()), dataReader[7].ToString(), dataReader[8].ToString(), dataReader[9].ToString());
                         targetDatabase.XBoxItems.Shortcuts.Add(sc);
                     };
                 }
@@ -387,7 +387,7 @@ namespace ImportJPDatabase
                 {
                     if (dataReader.FieldCount > 0)
                     {
-                        sc = new Shortcut(dataReader[2].ToString(), dataReader[3].ToString(), (bool)dataReader[5], (bool)dataReader[6], dataReader[7].ToString(), dataReader[8].ToString(), dataReader[9].ToString());
+                        sc = new Shortcut(dataReader[2].ToString(), dataReader[3].ToString(), bool.Parse(dataReader[5].ToString()), bool.Parse(dataReader[6].ToString()), dataReader[7].ToString(), dataReader[8].ToString(), dataReader[9].ToString());
                         targetDatabase.HighPriorityItemsHistory.Shortcuts.Add(sc);
                     };
                 }
@@ -399,7 +399,7 @@ namespace ImportJPDatabase
                 {
                     if (dataReader.FieldCount > 0)
                     {
-                        sc = new Shortcut(dataReader[2].ToString(), dataReader[3].ToString(), (bool)dataReader[5], (bool)dataReader[6], dataReader[7].ToString(), dataReader[8].ToString(), dataReader[9].ToString());
+                        sc = new Shortcut(dataReader[2].ToString(), dataReader[3].ToString(), bool.Parse(dataReader[5].ToString()), bool.Parse(dataReader[6].ToString()), dataReader[7].ToString(), dataReader[8].ToString(), dataReader[9].ToString());
                         targetDatabase.ProgramLinks.Shortcuts.Add(sc);
                     };
                 }
@@ -459,7 +459,7 @@ namespace ImportJPDatabase
             command.Parameters.AddWithValue("@folderPath", folderPath);
             dataReader = command.ExecuteReader();
             dataReader.Read();
-            QFolder subQF = new QFolder(dataReader[1].ToString(), (bool)dataReader[3], (bool)dataReader[4], dataReader[5].ToString(), dataReader[6].ToString(), dataReader[7].ToString());
+            QFolder subQF = new QFolder(dataReader[1].ToString(), bool.Parse(dataReader[3].ToString()), bool.Parse(dataReader[4].ToString()), dataReader[5].ToString(), dataReader[6].ToString(), dataReader[7].ToString());
             // Each reader is closed before the shared command runs its next query.
             dataReader.Close();
 
@@ -473,7 +473,7 @@ namespace ImportJPDatabase
             {
                 if (dataReader.FieldCount > 0)
                 {
-                    Shortcut sc = new Shortcut(dataReader[2].ToString(), dataReader[3].ToString(),  (bool)dataReader[5], (bool)dataReader[6], dataReader[7].ToString(), dataReader[8].ToString(), dataReader[9].ToString());
+                    Shortcut sc = new Shortcut(dataReader[2].ToString(), dataReader[3].ToString(),  bool.Parse(dataReader[5].ToString()), bool.Parse(dataReader[6].ToString()), dataReader[7].ToString(), dataReader[8].ToString(), dataReader[9].ToString());
                     subQF.ChildShortcuts.Add(sc);
                 }
             }
@@ -493,7 +493,7 @@ namespace ImportJPDatabase
                     // left after the separator. For "root/Work", "root/Work/Old" leaves "Old" and
                     // is read here. "root/Work/Old/Tmp" leaves two segments and is read by the
                     // call for "root/Work/Old".
-                    if (fPath.StartsWith(folderPath ) && fPath.Length > folderPath.Length)
+                    if (fPath.StartsWith(folderPath + "/") && fPath.Length > folderPath.Length)
                     {
                         // The +1 skips the '/' that joins the parent and child names.
                         tempPath = fPath.Substring(folderPath.Length + 1);

@@ -59,11 +59,13 @@ namespace ImportJPDatabase
 		}
 		
 		/// <summary>
-		/// Get database file full path
+		/// Get database file full path; Program sets it from the command line
 		/// </summary>
+		[XmlIgnore]
 		public string DatabaseXmlPath
 		{
 			get { return xmlPath; }
+			internal set { xmlPath = value; }
 		}
 
 		/// <summary>

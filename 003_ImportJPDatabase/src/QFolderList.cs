@@ -3,6 +3,9 @@ using System.Windows.Forms;
 
 namespace ImportJPDatabase
 {
+	public delegate void QFolderListItemAddedEventHandler(QFolder item);
+	public delegate void QFolderListItemRemovedEventHandler(QFolder item);
+
 	/// <summary>
 	///  Represents a collection of zero or more QFolder items
 	/// </summary>
