@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using System.Xml;
 using Linker.Forms;
 using Linker.SmartQDatabase;
+using Shortcut = Linker.SmartQDatabase.Shortcut;
 using LinkerUtil;
 using System.Data;
 using System.Data.SQLite;

@@ -109,7 +109,9 @@ namespace LinkerUtil
 			None = 0,
 			RootOnly = 1,
 			RootAndAllChildren = 2,
-			RootAndPartialChildren = 3
+			RootAndPartialChildren = 3,
+			// Passed by the monitor to UpdateSourceFolder, which writes the state of the new item.
+			UpdateBoth = 4
 		}
 
 		/// <summary>

@@ -107,13 +107,13 @@ namespace Linker.Classes
                 // because GetDriveNames returns lower-case names.
                 if (File.Exists(targetFileName) || Directory.Exists(targetFileName))
                 {
-                    LogManager.GetInstance().SaveUserLog(LogUser.ActionType.OpenFileLocation, targetFileName, targetFileName);
+                    LogManager.GetInstance().SaveUserLog(LogUser.ActionType.SHORTCUT_OPENED, targetFileName, targetFileName);
                     Process.Start(targetFileName);
                 }
                 else
                 {
                     string driveName = Path.GetPathRoot(targetFileName);
-                    LogManager.GetInstance().SaveUserLog(LogUser.ActionType.OpenFileLocation, targetFileName, targetFileName);
+                    LogManager.GetInstance().SaveUserLog(LogUser.ActionType.SHORTCUT_OPENED, targetFileName, targetFileName);
                     if (!GetDriveNames(false).Contains(driveName.ToLower()))
                         MessageBox.Show(string.Format(AppResources.TargetPathForFileIsNull_Drive, driveName), LinkerUtil.General.ApplicationName, MessageBoxButtons.OK, MessageBoxIcon.Information);
                     else

@@ -152,7 +152,7 @@ namespace Linker.Classes
                                 Path.GetFileName(filePath)
                                 );
 
-                            m_sender.Monitor.OnMonitorDirectory_FileDeleted(this, e);
+                            m_sender.Monitor.OnDeleted(this, e);
                         }
                     });
 
@@ -263,7 +263,7 @@ namespace Linker.Classes
                     fi.Name
                     );
 
-                m_sender.Monitor.OnMonitorDirectory_FileChanged(this, e);
+                m_sender.Monitor.OnChanged(this, e);
             }
         }
 
@@ -298,7 +298,7 @@ namespace Linker.Classes
                     fi.Name
                     );
 
-                m_sender.Monitor.OnMonitorDirectory_FileCreated(this, e);
+                m_sender.Monitor.OnCreated(this, e);
             }
         }
 

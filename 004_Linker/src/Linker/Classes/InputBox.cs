@@ -19,6 +19,16 @@ namespace Linker.Classes
         internal Button cancelButton;
         private Container components;
 
+        /// <summary>
+        /// caption is the window title, text the preset input.
+        /// </summary>
+        public InputBox(string caption, string text)
+        {
+            InitializeComponent();
+            this.Text = caption;
+            inputTextBox.Text = text;
+        }
+
         protected override void Dispose(bool disposing)
         {
             if (disposing && components != null)

@@ -203,6 +203,11 @@ namespace Linker.Classes
     //========================================
     public sealed class FileList : List<FileInfo>
     {
+        public FileList(string dir)
+        {
+            PopulateFiles(dir);
+        }
+
         /// <summary>
         /// Adds only the files directly inside dir; a directory that does not exist adds nothing.
         /// </summary>

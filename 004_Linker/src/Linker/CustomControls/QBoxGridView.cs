@@ -5,6 +5,7 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using Linker.SmartQDatabase;
+using Shortcut = Linker.SmartQDatabase.Shortcut;
 
 using LinkerUtil;
 
@@ -17,6 +18,7 @@ namespace Linker.CustomControls
         private BindingSource myBindingSource = null;
 
         private List<string> selectedRows = new List<string>();
+        private string currentLoadedQBox = string.Empty;
 
         public QBoxGridView()
         {
@@ -44,6 +46,19 @@ namespace Linker.CustomControls
             set
             {
                 myBindingSource = value;
+            }
+        }
+
+        /// <summary>
+        /// FolderPath of the QFolder on show; empty while the grid shows another list.
+        /// </summary>
+        public string CurrentLoadedQBox
+        {
+            get
+            {
+                if (GetDataSourceType() != DataSourceType.QBox)
+                    return string.Empty;
+                return currentLoadedQBox;
             }
         }
 
@@ -241,6 +256,7 @@ namespace Linker.CustomControls
             try
             {
                 SetDataSourceType(DataSourceType.QBox);
+                currentLoadedQBox = selectedFolder.FolderPath;
 
                 selectedFolder.PopulateMyDataTable();
                 // The current sort expression is read before the rebind, because clearing it would
@@ -380,6 +396,68 @@ namespace Linker.CustomControls
             {
                 LinkerUtil.LogManager.GetInstance().SaveLogException(ex);
             }
+        }
+
+        /// <summary>
+        /// Reloads what the grid shows (F5 in the tree), keeping the ticked rows.
+        /// </summary>
+        public void UpdateCurrentView()
+        {
+            SaveSelectedRows();
+            if (GetDataSourceType() == DataSourceType.Tags)
+                LoadItems(SmartQDatabase.SmartQDatabase.GetInstance().TaggedItems);
+            else
+                MyTreeView.ShowNodeContent(MyTreeView.SelectedNode);
+            RestoreSelectedRows();
+        }
+
+        /// <summary>
+        /// Selects and scrolls to the row showing the shortcut's target; the row may hold another
+        /// copy of the same shortcut.
+        /// </summary>
+        public void SelectShortcut(Shortcut sc)
+        {
+            foreach (DataGridViewRow row in Rows)
+            {
+                Shortcut rowShortcut = (row.DataBoundItem as DataRowView)[FieldNames.SmartQObject.ToString()] as Shortcut;
+                if (rowShortcut != null && rowShortcut.FileName == sc.FileName)
+                {
+                    ClearSelection();
+                    row.Selected = true;
+                    FirstDisplayedScrollingRowIndex = row.Index;
+                    return;
+                }
+            }
+        }
+
+        /// <summary>
+        /// A shortcut given no tags is offered the NoteDialog, whose keywords become its tags.
+        /// </summary>
+        public void SwitchTagIsEmpty(Shortcut sc)
+        {
+            ShowNoteDialog(sc);
+        }
+
+        /// <summary>
+        /// Adds a row for the shortcut to the table on show, without reloading the grid.
+        /// </summary>
+        public void AddItemToListView(Shortcut sc)
+        {
+            DataTable table = MyBindingSource.DataSource as DataTable;
+            if (table == null)
+                return;
+
+            DataRow row = table.NewRow();
+            Shortcut.PopulateDataRow(row, sc);
+            table.Rows.Add(row);
+        }
+
+        /// <summary>
+        /// Ctrl+F in the tree: the main window's search box takes the focus.
+        /// </summary>
+        public void TransferFocusToFilter()
+        {
+            MainForm.txtSearch.Focus();
         }
 
         /// <summary>

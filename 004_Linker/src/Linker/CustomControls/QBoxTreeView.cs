@@ -6,6 +6,7 @@ using System.ComponentModel;
 using LinkerUtil;
 using LinkerUtil.Classes;
 using Linker.SmartQDatabase;
+using Shortcut = Linker.SmartQDatabase.Shortcut;
 using Linker.Classes;
 using Linker.Forms;
 using System.Net;
@@ -263,6 +264,14 @@ namespace Linker.CustomControls
 				}
 			}
 			return null;
+		}
+
+		/// <summary>
+		/// The name SmartQStorage uses for FindNodeByFolderPath.
+		/// </summary>
+		internal TreeNode AccessQFolderNodeList(string lookFor, TreeNodeCollection tn)
+		{
+			return FindNodeByFolderPath(lookFor, tn);
 		}
 
 		/// <summary>
@@ -703,7 +712,7 @@ namespace Linker.CustomControls
 					SmartQDatabase.SmartQDatabase.GetInstance().UpdateInDatabase(sourceFolder,
 						ShortcutType.Qbox, SmartQDatabase.UpdateActions.MoveFromQBoxToQBox);
 					targetQFolder.MyTreeNode.Nodes.Add(sourceFolder.MyTreeNode);
-					LogManager.GetInstance().SaveUserLog( LogUser.ActionType.QFolderDropFolder, 
+					LogManager.GetInstance().SaveUserLog( LogUser.ActionType.QUICKLINKS_MOVE, 
 						sourceName, targetQFolder.Name );
 					this.nullTn.BackColor = Color.Empty;
 					this.nullTn.ForeColor = Color.Empty;
@@ -774,13 +783,13 @@ namespace Linker.CustomControls
 						// new shortcut is added to both collections.
 						SmartQDatabase.SmartQDatabase.GetInstance().UntaggedItems.Shortcuts.Add(newSc, true, ShortcutType.Qbox, false, UpdateActions.None);
 						SmartQDatabase.SmartQDatabase.GetInstance().FolderlessItems.Shortcuts.Add(newSc, false, ShortcutType.Qbox, false, UpdateActions.None);
-						LogManager.GetInstance().SaveUserLog(LogUser.ActionType.ShortcutAddToUntagged, newSc.GetFileName(), newSc.FileName, newSc.Name);
+						LogManager.GetInstance().SaveUserLog(LogUser.ActionType.QUICKLINKS_CREATE, newSc.GetFileName(), newSc.FileName, newSc.Name);
 					}
 					else if (target is FolderlessItems)
 					{
 						SmartQDatabase.SmartQDatabase.GetInstance().FolderlessItems.Shortcuts.Add(newSc, true, ShortcutType.Qbox, false, UpdateActions.None);
 						SmartQDatabase.SmartQDatabase.GetInstance().UntaggedItems.Shortcuts.Add(newSc, false, ShortcutType.Qbox, false, UpdateActions.None);
-						LogManager.GetInstance().SaveUserLog(LogUser.ActionType.ShortcutAddToUntagged, newSc.GetFileName(), newSc.FileName, newSc.Name);
+						LogManager.GetInstance().SaveUserLog(LogUser.ActionType.QUICKLINKS_CREATE, newSc.GetFileName(), newSc.FileName, newSc.Name);
 					}
 					else if (target is TaggedItems)
 					{
@@ -793,7 +802,7 @@ namespace Linker.CustomControls
 						}
 
 						SmartQDatabase.SmartQDatabase.GetInstance().TaggedItems.Shortcuts.Add(newSc, true, ShortcutType.Qbox, false, UpdateActions.None);
-						LogManager.GetInstance().SaveUserLog(LogUser.ActionType.ShortcutAddToUntagged, newSc.GetFileName(), newSc.FileName, newSc.Name);
+						LogManager.GetInstance().SaveUserLog(LogUser.ActionType.QUICKLINKS_CREATE, newSc.GetFileName(), newSc.FileName, newSc.Name);
 
 						// select the new shortcut
 						SmartQDatabase.SmartQDatabase.GetInstance().QBoxItems.MyGridView.SelectShortcut(newSc);
@@ -944,7 +953,7 @@ namespace Linker.CustomControls
 							Shortcut sc = new Shortcut(path, ShortcutType.Qbox);
 							SmartQDatabase.SmartQDatabase.GetInstance().UntaggedItems.Shortcuts.Add(sc, true, ShortcutType.Qbox, false, UpdateActions.None);
 							SmartQDatabase.SmartQDatabase.GetInstance().FolderlessItems.Shortcuts.Add(sc, false, ShortcutType.Qbox, false, UpdateActions.None);
-							LogManager.GetInstance().SaveUserLog(LogUser.ActionType.ShortcutAddToUntagged, sc.GetFileName(), sc.FileName, sc.Name);
+							LogManager.GetInstance().SaveUserLog(LogUser.ActionType.QUICKLINKS_CREATE, sc.GetFileName(), sc.FileName, sc.Name);
 						}
 					}
 				}
@@ -998,7 +1007,7 @@ namespace Linker.CustomControls
 							Shortcut sc = new Shortcut(path, ShortcutType.Qbox);
 							SmartQDatabase.SmartQDatabase.GetInstance().FolderlessItems.Shortcuts.Add(sc, true, ShortcutType.Qbox, false, UpdateActions.None);
 							SmartQDatabase.SmartQDatabase.GetInstance().UntaggedItems.Shortcuts.Add(sc, false, ShortcutType.Qbox, false, UpdateActions.None);
-							LogManager.GetInstance().SaveUserLog(LogUser.ActionType.ShortcutAddToUntagged, sc.GetFileName(), sc.FileName, sc.Name);
+							LogManager.GetInstance().SaveUserLog(LogUser.ActionType.QUICKLINKS_CREATE, sc.GetFileName(), sc.FileName, sc.Name);
 						}
 					}
 				}
@@ -1103,7 +1112,7 @@ namespace Linker.CustomControls
 							}
 						}
 						SmartQDatabase.SmartQDatabase.GetInstance().FolderlessItems.Shortcuts.Add(sc, false, sc.ShortcutType, false, UpdateActions.None);
-						LogManager.GetInstance().SaveUserLog(LogUser.ActionType.ShortcutRename, sc.GetFileName(), sc.FileName, sc.Name);
+						LogManager.GetInstance().SaveUserLog(LogUser.ActionType.QUICKLINKS_RENAME, sc.GetFileName(), sc.FileName, sc.Name);
 					}
 					else
 					{
@@ -1128,7 +1137,7 @@ namespace Linker.CustomControls
 							}
 
 							SmartQDatabase.SmartQDatabase.GetInstance().FolderlessItems.Shortcuts.Add(newSc, false, sc.ShortcutType, false, UpdateActions.None);
-							LogManager.GetInstance().SaveUserLog(LogUser.ActionType.ShortcutAddToUntagged, newSc.GetFileName(), newSc.FileName, newSc.Name);
+							LogManager.GetInstance().SaveUserLog(LogUser.ActionType.QUICKLINKS_CREATE, newSc.GetFileName(), newSc.FileName, newSc.Name);
 						}
 					}
 
@@ -1250,7 +1259,7 @@ namespace Linker.CustomControls
 									if (sc != null)
 									{
 										targetQFolder.ChildShortcuts.Add(sc, true, ShortcutType.Qbox, false, UpdateActions.None);
-										LogManager.GetInstance().SaveUserLog(LogUser.ActionType.ShortcutAddToUntagged, sc.GetFileName(), sc.FileName, sc.Name);
+										LogManager.GetInstance().SaveUserLog(LogUser.ActionType.QUICKLINKS_CREATE, sc.GetFileName(), sc.FileName, sc.Name);
 									}
 								}
 							}
@@ -1360,7 +1369,7 @@ namespace Linker.CustomControls
 							{
 								Shortcut newXboxScut = new Shortcut(path, ShortcutType.Xbox);
 								QC.XBoxItems.Shortcuts.Add(newXboxScut, true, ShortcutType.Xbox, false, UpdateActions.None);
-								LogManager.GetInstance().SaveUserLog(LogUser.ActionType.ShortcutAddToXbox, newXboxScut.GetFileName(), newXboxScut.FileName, newXboxScut.Name);
+								LogManager.GetInstance().SaveUserLog(LogUser.ActionType.XBOX_CREATE, newXboxScut.GetFileName(), newXboxScut.FileName, newXboxScut.Name);
 							}
 						}
 					}
@@ -1458,6 +1467,28 @@ namespace Linker.CustomControls
 				MyListView.AllowDrop = true;
 			}
 			EndUpdate();
+		}
+
+		/// <summary>
+		/// The name FrmExplorer uses for ShowNodeContent.
+		/// </summary>
+		internal void DisplayItemsOfSelectedNode(TreeNode tn)
+		{
+			ShowNodeContent(tn);
+		}
+
+		/// <summary>
+		/// Rebuilds all nodes from the database objects, as LoadItems does, and selects again the
+		/// node at the full path of the given one (the root when it is gone).
+		/// </summary>
+		public void ReloadTreeView(TreeNode selectedNode)
+		{
+			string selectedPath = selectedNode != null ? selectedNode.FullPath : null;
+			LoadItems();
+			TreeNode found = FindNodeByFullPath(selectedPath, Nodes);
+			if (found != null)
+				SelectedNode = found;
+			ShowNodeContent(SelectedNode);
 		}
 
 		/// <summary>

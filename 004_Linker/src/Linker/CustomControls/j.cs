@@ -543,6 +543,7 @@ namespace Linker.CustomControls
     public class InboxGridView : Linker.CustomControls.SmartQGridView
     {
         private BindingSource myBindingSource;
+        private TagsPanel tagsPanel = new TagsPanel();
 
         private SmartQDatabase.Inbox GetInboxItems()
         {
@@ -558,6 +559,30 @@ namespace Linker.CustomControls
             set
             {
                 myBindingSource = value;
+            }
+        }
+
+        /// <summary>
+        /// True while rows dragged out of the Inbox are being dropped, so the drop targets move
+        /// those Inbox items instead of adding new shortcuts.
+        /// </summary>
+        public bool Dragging
+        {
+            get
+            {
+                return draggingStarted;
+            }
+            set
+            {
+                draggingStarted = value;
+            }
+        }
+
+        public TagsPanel TagsPanel
+        {
+            get
+            {
+                return tagsPanel;
             }
         }
 
@@ -613,7 +638,7 @@ namespace Linker.CustomControls
         {
             try
             {
-                xv(DataSourceType.Inbox);
+                SetDataSourceType(DataSourceType.Inbox);
 
                 var ids = new List<string>();
                 // Ids of ticked rows are kept before the table is rebound, so the ticks can be put

@@ -391,7 +391,7 @@ namespace Linker.Forms {
                         if( General.IsLicenseValid ) {
                             findShortcut = new SmartQDatabase.Shortcut( shortcutFilePath, ShortcutType.Qbox );
                             qFolder.ChildShortcuts.Add( findShortcut, true, ShortcutType.Qbox, false, UpdateActions.None );
-                            LogManager.GetInstance().SaveUserLog( LogUser.ActionType.AddQLogicItem, findShortcut.GetFileName(), findShortcut.FileName, findShortcut.Name );
+                            LogManager.GetInstance().SaveUserLog( LogUser.ActionType.QUICKLINKS_CREATE, findShortcut.GetFileName(), findShortcut.FileName, findShortcut.Name );
 
                             // Redraws the main tree's current node so the new shortcut shows up
                             // there at once. This is skipped when nothing is selected.
@@ -437,14 +437,14 @@ namespace Linker.Forms {
 
                             if( !string.IsNullOrEmpty( findShortcut.Tags ) ) {
                                 SmartQDatabase.SmartQDatabase.GetInstance().TaggedItems.Shortcuts.Add( findShortcut, true, ShortcutType.Qbox, false, UpdateActions.None );
-                                LogManager.GetInstance().SaveUserLog( LogUser.ActionType.AddQLogicItem, findShortcut.GetFileName(), findShortcut.FileName, findShortcut.Name );
+                                LogManager.GetInstance().SaveUserLog( LogUser.ActionType.QUICKLINKS_CREATE, findShortcut.GetFileName(), findShortcut.FileName, findShortcut.Name );
                             } else {
                                 // An untagged shortcut goes into both the untagged and the
                                 // folderless collections as the same instance. Only the first Add
                                 // passes true as its second argument.
                                 SmartQDatabase.SmartQDatabase.GetInstance().UntaggedItems.Shortcuts.Add( findShortcut, true, ShortcutType.Qbox, false, UpdateActions.None );
                                 SmartQDatabase.SmartQDatabase.GetInstance().FolderlessItems.Shortcuts.Add( findShortcut, false, ShortcutType.Qbox, false, UpdateActions.None );
-                                LogManager.GetInstance().SaveUserLog( LogUser.ActionType.AddQLogicItem, findShortcut.GetFileName(), findShortcut.FileName, findShortcut.Name );
+                                LogManager.GetInstance().SaveUserLog( LogUser.ActionType.QUICKLINKS_CREATE, findShortcut.GetFileName(), findShortcut.FileName, findShortcut.Name );
                             }
 
                             // When tags were used, the view is refreshed with an empty search
@@ -456,7 +456,7 @@ namespace Linker.Forms {
                             } else {
                                 // Without tags, the main tree shows the untagged items node,
                                 // whatever node was selected before.
-                                SmartQDatabase.SmartQDatabase.GetInstance().QBoxItems.MyTreeView.DisplayItemsOfSelectedNode( SmartQDatabase.SmartQDatabase.GetInstance().QBoxItems.MyTreeView.Nodes[QBoxItems.NODE_UNTAGGED_ITEMS] );
+                                SmartQDatabase.SmartQDatabase.GetInstance().QBoxItems.MyTreeView.DisplayItemsOfSelectedNode( SmartQDatabase.SmartQDatabase.GetInstance().QBoxItems.MyTreeView.Nodes[QBox.NODE_UNTAGGED_ITEMS] );
                             }
 
                             isShortcutAdded = true;
@@ -479,7 +479,7 @@ namespace Linker.Forms {
                             findShortcut = new SmartQDatabase.Shortcut( shortcutFilePath, ShortcutType.Qbox );
                             SmartQDatabase.SmartQDatabase.GetInstance().UntaggedItems.Shortcuts.Add( findShortcut, true, ShortcutType.Qbox, false, UpdateActions.None );
                             SmartQDatabase.SmartQDatabase.GetInstance().FolderlessItems.Shortcuts.Add( findShortcut, false, ShortcutType.Qbox, false, UpdateActions.None );
-                            LogManager.GetInstance().SaveUserLog( LogUser.ActionType.AddQLogicItem, findShortcut.GetFileName(), findShortcut.FileName, findShortcut.Name );
+                            LogManager.GetInstance().SaveUserLog( LogUser.ActionType.QUICKLINKS_CREATE, findShortcut.GetFileName(), findShortcut.FileName, findShortcut.Name );
 
                             if( SmartQDatabase.SmartQDatabase.GetInstance().QBoxItems.MyTreeView.SelectedNode != null ) {
                                 SmartQDatabase.SmartQDatabase.GetInstance().QBoxItems.MyTreeView.DisplayItemsOfSelectedNode( SmartQDatabase.SmartQDatabase.GetInstance().QBoxItems.MyTreeView.SelectedNode );
@@ -504,7 +504,7 @@ namespace Linker.Forms {
                             findShortcut = new SmartQDatabase.Shortcut( shortcutFilePath, ShortcutType.Qbox );
                             SmartQDatabase.SmartQDatabase.GetInstance().FolderlessItems.Shortcuts.Add( findShortcut, true, ShortcutType.Qbox, false, UpdateActions.None );
                             SmartQDatabase.SmartQDatabase.GetInstance().UntaggedItems.Shortcuts.Add( findShortcut, false, ShortcutType.Qbox, false, UpdateActions.None );
-                            LogManager.GetInstance().SaveUserLog( LogUser.ActionType.AddQLogicItem, findShortcut.GetFileName(), findShortcut.FileName, findShortcut.Name );
+                            LogManager.GetInstance().SaveUserLog( LogUser.ActionType.QUICKLINKS_CREATE, findShortcut.GetFileName(), findShortcut.FileName, findShortcut.Name );
 
                             if( SmartQDatabase.SmartQDatabase.GetInstance().QBoxItems.MyTreeView.SelectedNode != null ) {
                                 SmartQDatabase.SmartQDatabase.GetInstance().QBoxItems.MyTreeView.DisplayItemsOfSelectedNode( SmartQDatabase.SmartQDatabase.GetInstance().QBoxItems.MyTreeView.SelectedNode );
@@ -571,7 +571,7 @@ namespace Linker.Forms {
                 this.mFolderExplorer.CreateSpecialFolderNode( this.directoryTreeView1, Environment.SpecialFolder.Desktop, "Desktop" );
                 this.mFolderExplorer.CreateSpecialFolderNode( this.directoryTreeView1, Environment.SpecialFolder.Personal, "My Documents" );
                 this.mFolderExplorer.CreateSpecialFolderNode( this.directoryTreeView1, Environment.SpecialFolder.MyMusic, "My Music" );
-                string sCommonDocPath = FolderExplorer.GetSpecialFolderPath( 13, "Public Documents" );
+                string sCommonDocPath = FolderExplorer.GetSpecialFolderPath( 13, "{ED4824AF-DCE4-45A8-81E2-FC7965083634}" );
                 this.mFolderExplorer.CreateSpecialFolderNode( this.directoryTreeView1, sCommonDocPath, "Public Documents" );
                 this.mFolderExplorer.CreateSpecialFolderNode( this.directoryTreeView1, Environment.SpecialFolder.MyPictures, "My Pictures" );
 

@@ -16,6 +16,7 @@ using LinkerUtil;
 using Linker.Classes;
 using Linker.CustomControls;
 using Linker.SmartQDatabase;
+using Shortcut = Linker.SmartQDatabase.Shortcut;
 
 namespace Linker.Forms
 {
@@ -318,7 +319,7 @@ namespace Linker.Forms
                 if (this._cancelWork)
                     return false;
 
-                String DownloadsPath = FolderExplorer.GetSpecialFolderPath(13, @"\Downloads");
+                String DownloadsPath = FolderExplorer.GetSpecialFolderPath(13, "{374DE290-123F-4565-9164-39C4925E467B}");
                 this.folderExplorer.CreateSpecialFolderNode(this.dirTreeFolders, DownloadsPath, "Downloads");
                 LogManager.GetInstance().SaveTraceLog("FrmSettings / ListFolders - Downloads loaded");
 

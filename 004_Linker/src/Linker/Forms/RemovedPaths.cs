@@ -26,6 +26,11 @@ namespace Linker.Forms
 		private Button button3;
 		private Button button4;
 
+		public RemovedPaths()
+		{
+			InitializeComponent();
+		}
+
 		protected override void Dispose(bool disposing)
 		{
 			if (disposing && (components != null)) {

@@ -17,6 +17,11 @@ namespace Linker.Forms
 		private IContainer components;
 		private ToolStripMenuItem exitToolStripMenuItem;
 
+		public SplashScreen()
+		{
+			InitializeComponent();
+		}
+
 		private void InitializeComponent()
 		{
 			this.components = new Container();

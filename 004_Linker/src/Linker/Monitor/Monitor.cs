@@ -529,7 +529,7 @@ namespace Linker.Monitor
 							}
 
 							//Add Log Event
-							LogManager.GetInstance().SaveLogEvent(LogEvent.EventLogType.NoteCreated, fileInfo.Name, DateTime.Now, DateTime.Now);
+							LogManager.GetInstance().SaveLogEvent(LogEvent.EventLogType.NEW, fileInfo.Name, DateTime.Now, DateTime.Now);
 						}
 					}
 					AddWatcher(fullPath);
@@ -764,7 +764,7 @@ namespace Linker.Monitor
 					//Identify end date:
 					DateTime dtCompleted = DateTime.Now;
 					//Add Log Event
-					LogManager.GetInstance().SaveLogEvent(LogEvent.EventLogType.NoteCreated, e.Name, dtStart, dtCompleted);
+					LogManager.GetInstance().SaveLogEvent(LogEvent.EventLogType.NEW, e.Name, dtStart, dtCompleted);
 				}
 			}
 			catch (Exception ex)
@@ -857,7 +857,7 @@ namespace Linker.Monitor
 					DateTime dtCompleted = DateTime.Now;
 
 					//Add Log Event
-					LogManager.GetInstance().SaveLogEvent(LogEvent.EventLogType.NoteModified, e.Name, dtStart, dtCompleted);
+					LogManager.GetInstance().SaveLogEvent(LogEvent.EventLogType.CHANGE, e.Name, dtStart, dtCompleted);
 				}
 			}
 			catch (Exception ex)
@@ -911,7 +911,7 @@ namespace Linker.Monitor
 					DateTime dtCompleted = DateTime.Now;
 
 					//Add Log Event
-					LogManager.GetInstance().SaveLogEvent(LogEvent.EventLogType.NoteDeleted, e.Name, dtStart, dtCompleted);
+					LogManager.GetInstance().SaveLogEvent(LogEvent.EventLogType.DELETE, e.Name, dtStart, dtCompleted);
 				}
 			}
 			catch (Exception ex)
@@ -1044,7 +1044,7 @@ namespace Linker.Monitor
 						DateTime dtCompleted = DateTime.Now;
 
 						//Add Log Event
-						LogManager.GetInstance().SaveLogEvent(LogEvent.EventLogType.NoteRenamed, e.Name, dtStart, dtCompleted);
+						LogManager.GetInstance().SaveLogEvent(LogEvent.EventLogType.RENAME, e.Name, dtStart, dtCompleted);
 					}				
 				} // lock(sync)
 			}

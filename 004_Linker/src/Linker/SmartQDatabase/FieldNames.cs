@@ -16,5 +16,9 @@ namespace Linker.SmartQDatabase
         Notes = 7,
         CustomSortValue = 8,
         Tags = 9,
+        // One column holding Shortcut.ID; rowid is the same column, so both names give the
+        // same ToString() column name.
+        Id = 10,
+        rowid = Id,
     }
 }

@@ -15,6 +15,11 @@ namespace Linker.SmartQDatabase
     /// </summary>
     public class QBox
     {
+        /// <summary>
+        /// Key of the tree node that shows the untagged items; QBoxTreeView gives the folderless
+        /// node this name and lets the untagged items share it.
+        /// </summary>
+        public const string NODE_UNTAGGED_ITEMS = "Folderless";
         QFolder _root;
         QBoxTreeView _myTreeView;
         QBoxGridView _myGridView;

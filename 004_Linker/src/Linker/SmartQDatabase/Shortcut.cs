@@ -26,6 +26,17 @@ namespace Linker.SmartQDatabase
         private bool isNetworkTarget;
 
         /// <summary>
+        /// Used by XmlSerializer and by callers that set the properties one by one. Note, tags and
+        /// url start empty, as in the target constructor, so the database code can store them.
+        /// </summary>
+        public Shortcut()
+        {
+            this.note = string.Empty;
+            this.tags = string.Empty;
+            this.url = string.Empty;
+        }
+
+        /// <summary>
         /// This copy shares the table row, parents and cached FileInfo with the source, so changes
         /// to those affect both shortcuts.
         /// </summary>
@@ -522,6 +533,11 @@ namespace Linker.SmartQDatabase
                 myDataRow[(int)eFields.SC_TAGS] = item.Tags;
             else
                 myDataRow[(int)eFields.SC_TAGS] = string.Empty;
+
+            if (item.ID != null)
+                myDataRow[(int)eFields.SC_ID] = item.ID;
+            else
+                myDataRow[(int)eFields.SC_ID] = string.Empty;
         }
 
         public DateTime GetFormatedTargetFileLastWriteTime()
@@ -590,7 +606,7 @@ namespace Linker.SmartQDatabase
 
             NotifyUpdate(UpdateActions.RenameShortcut);
 
-            LinkerUtil.LogManager.GetInstance().SaveUserLog(LinkerUtil.LogUser.ActionType.ListItemRenamed, oldName, newName);
+            LinkerUtil.LogManager.GetInstance().SaveUserLog(LinkerUtil.LogUser.ActionType.QUICKLINKS_RENAME, oldName, newName);
         }
 
         public void Remove(bool movingWebShortcut, bool removeAlsoFromDatabase)

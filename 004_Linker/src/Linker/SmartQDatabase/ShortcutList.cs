@@ -43,6 +43,7 @@ namespace Linker.SmartQDatabase
             myDataTable.Columns.Add(FieldNames.Notes.ToString());
             myDataTable.Columns.Add(FieldNames.CustomSortValue.ToString());
             myDataTable.Columns.Add(FieldNames.Tags.ToString());   
+            myDataTable.Columns.Add(FieldNames.Id.ToString());
         }
 
         private SmartQDatabase GetSmartQDatabase()

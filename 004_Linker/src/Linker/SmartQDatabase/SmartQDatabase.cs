@@ -156,10 +156,11 @@ namespace Linker.SmartQDatabase
         /// <summary>
         /// DeleteActions Inbox
         /// </summary>
+        [XmlIgnore]
         public NameValueCollection DeleteActionsInbox
         {
-            // Not marked XmlIgnore, but NameValueCollection has no parameterless Add(object) that
-            // XmlSerializer needs, so this state is held only in memory.
+            // XmlSerializer cannot handle NameValueCollection (no Add(object)), so this state is
+            // held only in memory and is not part of the XML.
             get
             {
                 return this._deleteActionsInbox;
@@ -170,6 +171,7 @@ namespace Linker.SmartQDatabase
         /// <summary>
         /// DeleteActions Qbox
         /// </summary>
+        [XmlIgnore]
         public NameValueCollection DeleteActionsQbox
         {
             get
@@ -825,7 +827,7 @@ namespace Linker.SmartQDatabase
                     RemoveFromDatabase(item);
                 }
 
-                LogManager.GetInstance().SaveUserLog(LogUser.ActionType.MoveFromInboxToQBox, item.GetFileName(), item.FileName, targetFolder.Name);
+                LogManager.GetInstance().SaveUserLog(LogUser.ActionType.INBOX_QUICKLINKS_MOVE, item.GetFileName(), item.FileName, targetFolder.Name);
             }
             catch (Exception ex)
             {
@@ -873,7 +875,7 @@ namespace Linker.SmartQDatabase
                 {
                     item.ParentFolderPath = targetFolder.FolderPath;
                     targetFolder.ChildShortcuts.Add(item, true, ShortcutType.Qbox, removeSource, UpdateActions.MoveFromQBoxToQBox);
-                    LogManager.GetInstance().SaveUserLog(LogUser.ActionType.MoveFromQBoxToXBox, item.GetFileName(), item.FileName, targetFolder.Name);
+                    LogManager.GetInstance().SaveUserLog(LogUser.ActionType.QUICKLINKS_MOVE, item.GetFileName(), item.FileName, targetFolder.Name);
                 }
                 else
                 {
@@ -905,7 +907,7 @@ namespace Linker.SmartQDatabase
                 {
                     // Add and update destination folder
                     XBoxItems.Shortcuts.Add(item, true, ShortcutType.Xbox, true, UpdateActions.MoveFromInboxToXBox);
-                    LogManager.GetInstance().SaveUserLog(LogUser.ActionType.MoveFromInboxToXBox, item.GetFileName(), item.FileName, "Do Not Watch");
+                    LogManager.GetInstance().SaveUserLog(LogUser.ActionType.INBOX_XBOX_MOVE, item.GetFileName(), item.FileName, "Do Not Watch");
                 }
             }
             catch (Exception ex)
@@ -928,7 +930,7 @@ namespace Linker.SmartQDatabase
                 if (exist == null)
                 {
                     XBoxItems.Shortcuts.Add(item, true, ShortcutType.Xbox, true, UpdateActions.MoveFromQBoxToXBox);
-                    LogManager.GetInstance().SaveUserLog(LogUser.ActionType.MoveFromQBoxToXBox, item.GetFileName(), item.FileName, "Do Not Watch");
+                    LogManager.GetInstance().SaveUserLog(LogUser.ActionType.QUICKLINKS_XBOX_MOVE, item.GetFileName(), item.FileName, "Do Not Watch");
                 }
             }
             catch (Exception ex)
@@ -956,7 +958,7 @@ namespace Linker.SmartQDatabase
 
                     // Add and update destination folder
                     XBoxItems.Shortcuts.Add(item, true, ShortcutType.Xbox, true, UpdateActions.MoveFromQBoxToXBox);
-                    LogManager.GetInstance().SaveUserLog(LogUser.ActionType.MoveFromQBoxToXBox, item.GetFileName(), item.FileName, "Do Not Watch");
+                    LogManager.GetInstance().SaveUserLog(LogUser.ActionType.QUICKLINKS_XBOX_MOVE, item.GetFileName(), item.FileName, "Do Not Watch");
                 }
                 else
                 {
