@@ -1,0 +1,210 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Linker.Classes;
+using Linker.CustomControls;
+using Linker.Forms;
+using Linker.SmartQDatabase;
+using Shortcut = Linker.SmartQDatabase.Shortcut;
+using LinkerUtil;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Linker.Tests
+{
+    /// <summary>
+    /// Starts the program's tray bar once, on a UI thread of its own, as SingleInstanceStarter does.
+    /// </summary>
+    public sealed class TrayBarFixture : IDisposable
+    {
+        public FrmTrayBar Tray;
+        public string Watched = Path.Combine(Path.GetTempPath(), "linker-watched-" + Guid.NewGuid().ToString("N"));
+        private readonly Thread ui;
+
+        public TrayBarFixture()
+        {
+            Directory.CreateDirectory(Watched);
+            ui = new Thread(() =>
+            {
+                // As SingleInstanceStarter.Main: an error on the UI thread does not end the window.
+                Application.ThreadException += (s, e) => Console.WriteLine("UI: " + e.Exception.Message);
+                Tray = new FrmTrayBar();
+                Application.Run(Tray);
+            });
+            ui.SetApartmentState(ApartmentState.STA);
+            ui.IsBackground = true;
+            ui.Start();
+            // Load runs the start; the monitor is its last step.
+            for (int i = 0; i < 600 && (Tray == null || !Tray.IsHandleCreated || Tray.Monitor == null); i++)
+                Thread.Sleep(100);
+        }
+
+        public void Ui(Action action)
+        {
+            Tray.Invoke(action);
+        }
+
+        public T Ui<T>(Func<T> func)
+        {
+            return (T)Tray.Invoke(func);
+        }
+
+        public bool WaitFor(Func<bool> condition)
+        {
+            for (int i = 0; i < 200; i++)
+            {
+                if (Ui(condition))
+                    return true;
+                Thread.Sleep(100);
+            }
+            return false;
+        }
+
+        public void Dispose()
+        {
+            SourceFoldersSettings settings = new SourceFoldersSettings(Tray.DatabasePath, string.Empty);
+            settings.RemoveSourceFolder(Tray.DatabasePath, new SourceFoldersSettings.SourceFolderItem(Watched));
+            Ui(() => Tray.Close());
+            ui.Join(TimeSpan.FromSeconds(30));
+            Directory.Delete(Watched, true);
+        }
+    }
+
+    public class LinkerJobsTests : IClassFixture<TrayBarFixture>
+    {
+        private readonly TrayBarFixture app;
+
+        public LinkerJobsTests(TrayBarFixture app)
+        {
+            this.app = app;
+        }
+
+        private static SmartQDatabase.SmartQDatabase Db
+        {
+            get { return SmartQDatabase.SmartQDatabase.GetInstance(); }
+        }
+
+        private void WatchTestFolder()
+        {
+            app.Ui(() =>
+            {
+                SourceFoldersSettings.SourceFolderItemList list = new SourceFoldersSettings.SourceFolderItemList();
+                list.Add(new SourceFoldersSettings.SourceFolderItem(app.Watched));
+                SourceFoldersSettings settings = new SourceFoldersSettings(app.Tray.DatabasePath, string.Empty);
+                settings.SaveSourceFolders(app.Tray.DatabasePath, list);
+                // The first save adds a row with an empty path, which the monitor would report in
+                // the removed-paths window.
+                settings.RemoveSourceFolder(app.Tray.DatabasePath, new SourceFoldersSettings.SourceFolderItem(string.Empty));
+                app.Tray.StopMonitor();
+                app.Tray.StartMonitor();
+            });
+        }
+
+        private QBoxTreeView Tree()
+        {
+            return app.Ui(() =>
+            {
+                app.Tray.OpenMainForm();
+                return (QBoxTreeView)Db.QBoxItems.MyTreeView;
+            });
+        }
+
+        [Fact]
+        public void StartRunsTrialLicenceDatabaseAndMonitor()
+        {
+            Assert.True(General.IsLicenseValid);
+            Assert.True(File.Exists(app.Tray.DatabasePath));
+            Assert.EndsWith("config.sql", app.Tray.DatabasePath);
+            Assert.NotNull(app.Tray.Monitor);
+        }
+
+        [Fact]
+        public void FileCreatedInWatchedFolderReachesInbox()
+        {
+            WatchTestFolder();
+            string file = Path.Combine(app.Watched, "created.txt");
+            File.WriteAllText(file, "x");
+
+            Assert.True(app.WaitFor(() => Db.InboxItems.Shortcuts.Exists(s => s.FileName == file)));
+        }
+
+        [Fact]
+        public void FileAddedWhileClosedReachesInboxThroughOfflineComparison()
+        {
+            WatchTestFolder();
+            // Stopping stores each watched folder's history; the file comes after it.
+            app.Ui(() => app.Tray.Monitor.DisableWatchers());
+            app.Ui(() => new FolderStatusProcessor(app.Tray, FolderStatusAction.Save).ProcessStatusOfWatchedFolders(false, null));
+            string file = Path.Combine(app.Watched, "offline.txt");
+            File.WriteAllText(file, "x");
+
+            app.Ui(() => new FolderStatusProcessor(app.Tray, FolderStatusAction.Compare).ProcessStatusOfWatchedFolders(false, null));
+
+            Assert.True(app.WaitFor(() => Db.InboxItems.Shortcuts.Exists(s => s.FileName == file)));
+        }
+
+        [Fact]
+        public void QBoxFolderIsCreatedRenamedAndDeletedThroughTheTree()
+        {
+            QBoxTreeView tree = Tree();
+            QFolder root = Db.QBoxItems.Root;
+
+            app.Ui(() => tree.CreateNewFolder("Projects", root));
+            QFolder folder = root.ChildFolders.Find(f => f.Name == "Projects");
+            Assert.NotNull(folder);
+            Assert.Contains(folder.MyTreeNode, app.Ui(() => new List<TreeNode>(EnumerateNodes(root.MyTreeNode))));
+
+            MethodInfo afterLabelEdit = typeof(QBoxTreeView).GetMethod("QBoxTreeView_AfterLabelEdit", BindingFlags.NonPublic | BindingFlags.Instance);
+            app.Ui(() =>
+            {
+                tree.SelectedNode = folder.MyTreeNode;
+                tree.BeginRenameFolder();
+                afterLabelEdit.Invoke(tree, new object[] { tree, new NodeLabelEditEventArgs(folder.MyTreeNode, "Archive") });
+            });
+            Assert.Equal("Archive", folder.Name);
+            Assert.Contains("Archive", app.Ui(() => root.MyTreeNode.Nodes.Find("Archive", false).Length > 0 ? "Archive" : string.Empty));
+
+            // DeleteFolder asks first; the timer answers Yes.
+            app.Ui(() =>
+            {
+                System.Windows.Forms.Timer yes = new System.Windows.Forms.Timer { Interval = 300 };
+                yes.Tick += (s, e) =>
+                {
+                    Button button = null;
+                    foreach (Form f in Application.OpenForms)
+                        foreach (Control c in f.Controls)
+                            if (f.Modal && c is Button && c.Text == "Yes")
+                                button = (Button)c;
+                    if (button != null) { yes.Stop(); button.PerformClick(); }
+                };
+                yes.Start();
+                tree.DeleteFolder(folder);
+            });
+            Assert.DoesNotContain(folder, root.ChildFolders);
+        }
+
+        [Fact]
+        public void TagCreatedInTreeFindsTaggedShortcuts()
+        {
+            QBoxTreeView tree = Tree();
+            Shortcut tagged = new Shortcut(Path.Combine(app.Watched, "tagged.txt"), ShortcutType.Inbox);
+            tagged.Tags = "work";
+
+            app.Ui(() => tree.CreateNewTag("work"));
+            app.Ui(() => Db.InboxItems.Shortcuts.Add(tagged, false, ShortcutType.Inbox, false, UpdateActions.None));
+
+            Assert.Contains("work", Db.Tags);
+            Assert.Contains(tagged, Db.InboxItems.Shortcuts.FindAllByTags(new List<string> { "work" }));
+        }
+
+        private static IEnumerable<TreeNode> EnumerateNodes(TreeNode node)
+        {
+            foreach (TreeNode child in node.Nodes)
+                yield return child;
+        }
+    }
+}
