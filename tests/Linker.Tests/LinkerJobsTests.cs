@@ -137,8 +137,7 @@ namespace Linker.Tests
         {
             WatchTestFolder();
             // Stopping stores each watched folder's history; the file comes after it.
-            app.Ui(() => app.Tray.Monitor.DisableWatchers());
-            app.Ui(() => new FolderStatusProcessor(app.Tray, FolderStatusAction.Save).ProcessStatusOfWatchedFolders(false, null));
+            app.Ui(() => app.Tray.StopMonitor());
             string file = Path.Combine(app.Watched, "offline.txt");
             File.WriteAllText(file, "x");
 

@@ -42,11 +42,6 @@ namespace Linker.Forms
         private ToolStripMenuItem miSettings;
         private ToolStripSeparator toolStripSeparator1;
         private ToolStripMenuItem miClose;
-        private ToolStripMenuItem miFolder;
-        private ToolStripMenuItem miNewFolder;
-        private ToolStripMenuItem miRenameFolder;
-        private ToolStripMenuItem miDeleteFolder;
-        private ToolStripMenuItem miHighPriority;
         private ToolStripMenuItem miTags;
         private ToolStripMenuItem miNewTag;
         private ToolStripMenuItem miRenameTag;
@@ -360,11 +355,6 @@ namespace Linker.Forms
             this.miSettings = new System.Windows.Forms.ToolStripMenuItem();
             this.toolStripSeparator1 = new System.Windows.Forms.ToolStripSeparator();
             this.miClose = new System.Windows.Forms.ToolStripMenuItem();
-            this.miFolder = new System.Windows.Forms.ToolStripMenuItem();
-            this.miNewFolder = new System.Windows.Forms.ToolStripMenuItem();
-            this.miRenameFolder = new System.Windows.Forms.ToolStripMenuItem();
-            this.miDeleteFolder = new System.Windows.Forms.ToolStripMenuItem();
-            this.miHighPriority = new System.Windows.Forms.ToolStripMenuItem();
             this.miTags = new System.Windows.Forms.ToolStripMenuItem();
             this.miNewTag = new System.Windows.Forms.ToolStripMenuItem();
             this.miRenameTag = new System.Windows.Forms.ToolStripMenuItem();
@@ -407,7 +397,6 @@ namespace Linker.Forms
             // 
             this.menuStrip1.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.miFile,
-            this.miFolder,
             this.miTags,
             this.miOptions});
             this.menuStrip1.Name = "menuStrip1";
@@ -451,52 +440,6 @@ namespace Linker.Forms
             this.miClose.Click += new System.EventHandler((object s, EventArgs a) =>
             {
                 this.Close();
-            });
-            // 
-            // miFolder
-            // 
-            this.miFolder.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
-            this.miNewFolder,
-            this.miRenameFolder,
-            this.miDeleteFolder,
-            this.miHighPriority});
-            this.miFolder.Name = "miFolder";
-            this.miFolder.Text = "Folder";
-            // 
-            // miNewFolder
-            // 
-            this.miNewFolder.Name = "miNewFolder";
-            this.miNewFolder.Text = "New folder";
-            this.miNewFolder.Click += new System.EventHandler((object s, EventArgs a) =>
-            {
-                this.qBoxTreeView.CreateNewFolder(string.Empty, null);
-            });
-            // 
-            // miRenameFolder
-            // 
-            this.miRenameFolder.Name = "miRenameFolder";
-            this.miRenameFolder.Text = "Rename folder";
-            this.miRenameFolder.Click += new System.EventHandler((object s, EventArgs a) =>
-            {
-                this.qBoxTreeView.BeginRenameFolder();
-            });
-            // 
-            // miDeleteFolder
-            // 
-            this.miDeleteFolder.Name = "miDeleteFolder";
-            this.miDeleteFolder.Text = "Delete folder";
-            this.miDeleteFolder.Click += new System.EventHandler((object s, EventArgs a) =>
-            {
-                this.qBoxTreeView.DeleteFolder(null);
-            });
-            // 
-            // miHighPriority
-            // 
-            this.miHighPriority.Name = "miHighPriority";
-            this.miHighPriority.Text = "High priority";
-            this.miHighPriority.Click += new System.EventHandler((object s, EventArgs a) =>
-            {
-                this.qBoxTreeView.SetHighPriority();
             });
             // 
             // miTags
