@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -25,9 +26,17 @@ namespace Linker.Tests
         public string Watched = Path.Combine(Path.GetTempPath(), "linker-watched-" + Guid.NewGuid().ToString("N"));
         private readonly Thread ui;
 
+        public string ImportedFile = Path.Combine(Path.GetTempPath(), "imported.txt");
+
         public TrayBarFixture()
         {
             Directory.CreateDirectory(Watched);
+            // A first start with the old XML database and no SQLite file imports it.
+            string dataFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Linker");
+            Directory.CreateDirectory(dataFolder);
+            File.Delete(Path.Combine(dataFolder, "config.sql"));
+            File.WriteAllText(Path.Combine(dataFolder, "SmartQDatabase.xml"), "<SmartQDatabase><Inbox><ShortcutList><Shortcut Name='imported.txt' FileName='"
+                + ImportedFile + "' IsHighPriority='false' IsNetworkTarget='false' /></ShortcutList></Inbox></SmartQDatabase>");
             ui = new Thread(() =>
             {
                 // As SingleInstanceStarter.Main: an error on the UI thread does not end the window.
@@ -113,6 +122,36 @@ namespace Linker.Tests
             });
         }
 
+        /// <summary>
+        /// A UI-thread timer that hands each open window to answer (during a modal one too) until it returns true.
+        /// </summary>
+        private static void AnswerWindows(Func<Form, bool> answer)
+        {
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 300 };
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form f in new List<Form>(Application.OpenForms.Cast<Form>()))
+                    if (answer(f)) { timer.Stop(); return; }
+            };
+            timer.Start();
+        }
+
+        private static bool ClickButton(Form form, string text)
+        {
+            foreach (Control c in form.Controls)
+                if (form.Modal && c is Button && c.Text == text)
+                {
+                    ((Button)c).PerformClick();
+                    return true;
+                }
+            return false;
+        }
+
+        private static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+        }
+
         [Fact]
         public void StartRunsTrialLicenceDatabaseAndMonitor()
         {
@@ -170,17 +209,7 @@ namespace Linker.Tests
             // DeleteFolder asks first; the timer answers Yes.
             app.Ui(() =>
             {
-                System.Windows.Forms.Timer yes = new System.Windows.Forms.Timer { Interval = 300 };
-                yes.Tick += (s, e) =>
-                {
-                    Button button = null;
-                    foreach (Form f in Application.OpenForms)
-                        foreach (Control c in f.Controls)
-                            if (f.Modal && c is Button && c.Text == "Yes")
-                                button = (Button)c;
-                    if (button != null) { yes.Stop(); button.PerformClick(); }
-                };
-                yes.Start();
+                AnswerWindows(f => ClickButton(f, "Yes"));
                 tree.DeleteFolder(folder);
             });
             Assert.DoesNotContain(folder, root.ChildFolders);
@@ -198,6 +227,76 @@ namespace Linker.Tests
 
             Assert.Contains("work", Db.Tags);
             Assert.Contains(tagged, Db.InboxItems.Shortcuts.FindAllByTags(new List<string> { "work" }));
+        }
+
+        [Fact]
+        public void SettingsSaveStoresTheFolderCheckedInTheTree()
+        {
+            WatchTestFolder();
+            // The folders a user's home has, as the tree lists them.
+            string home = Environment.GetEnvironmentVariable("HOME");
+            foreach (string folder in new[] { "Desktop", "Music", "Pictures", "Downloads" })
+                Directory.CreateDirectory(Path.Combine(home, folder));
+            string downloads = Path.Combine(home, "Downloads");
+
+            FrmSettings settings = app.Ui(() =>
+            {
+                Field<ToolStripMenuItem>(app.Tray, "miSettings").PerformClick();
+                return Application.OpenForms.OfType<FrmSettings>().Single();
+            });
+            DirectoryTreeView tree = Field<DirectoryTreeView>(settings, "dirTreeFolders");
+            app.Ui(() => Field<TabControl>(settings, "settingsTabs").SelectedTab = Field<TabPage>(settings, "folderTab"));
+            TreeNode node = app.Ui(() => tree.Nodes.Cast<TreeNode>().FirstOrDefault(n => n.Name == downloads));
+            Assert.NotNull(node);
+
+            // Save confirms with a message box; the timer answers OK.
+            app.Ui(() =>
+            {
+                node.Checked = true;
+                AnswerWindows(f => ClickButton(f, "OK"));
+                Field<Button>(settings, "btnSaveSettings").PerformClick();
+            });
+
+            SourceFoldersSettings stored = new SourceFoldersSettings(app.Tray.DatabasePath, string.Empty);
+            Assert.NotNull(stored.LoadWatchedFolders(app.Tray.DatabasePath).SearchSingleByPath(downloads));
+        }
+
+        [Fact]
+        public void WatchedFolderRemovedWhileClosedIsListedAndDropped()
+        {
+            WatchTestFolder();
+            string gone = Path.Combine(app.Watched, "gone");
+            Directory.CreateDirectory(gone);
+            SourceFoldersSettings settings = new SourceFoldersSettings(app.Tray.DatabasePath, string.Empty);
+            SourceFoldersSettings.SourceFolderItemList list = settings.LoadWatchedFolders(app.Tray.DatabasePath);
+            list.Add(new SourceFoldersSettings.SourceFolderItem(gone));
+            settings.SaveSourceFolders(app.Tray.DatabasePath, list);
+            app.Ui(() => app.Tray.StopMonitor());
+            Directory.Delete(gone);
+
+            List<string> listed = new List<string>();
+            app.Ui(() =>
+            {
+                AnswerWindows(f =>
+                {
+                    if (!(f is RemovedPaths))
+                        return false;
+                    foreach (ListViewItem item in Field<ListView>(f, "pathListView").Items)
+                        listed.Add(item.Text);
+                    f.Close();
+                    return true;
+                });
+                app.Tray.StartMonitor();
+            });
+
+            Assert.Equal(new[] { gone }, listed);
+            Assert.Null(settings.LoadWatchedFolders(app.Tray.DatabasePath).SearchSingleByPath(gone));
+        }
+
+        [Fact]
+        public void OldXmlDatabaseIsImportedAtFirstStart()
+        {
+            Assert.True(Db.InboxItems.Shortcuts.Exists(s => s.FileName == app.ImportedFile));
         }
 
         private static IEnumerable<TreeNode> EnumerateNodes(TreeNode node)

@@ -359,6 +359,7 @@ namespace Linker.Forms
                 // This is set only on a complete, uncancelled run. A cancelled or failed listing
                 // will run again the next time the tab is selected.
                 this._foldersListed = true;
+                this._watchedFoldersLoaded = true;
 
                 return true;
             }
