@@ -32,7 +32,7 @@ namespace Linker.Tests
         {
             Directory.CreateDirectory(Watched);
             // A first start with the old XML database and no SQLite file imports it.
-            string dataFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Linker");
+            string dataFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), General.ApplicationName);
             Directory.CreateDirectory(dataFolder);
             File.Delete(Path.Combine(dataFolder, "config.sql"));
             File.WriteAllText(Path.Combine(dataFolder, "SmartQDatabase.xml"), "<SmartQDatabase><Inbox><ShortcutList><Shortcut Name='imported.txt' FileName='"
