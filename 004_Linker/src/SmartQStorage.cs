@@ -61,8 +61,6 @@ internal sealed class SmartQStorage
 
                 foreach (XmlNode xmlNode in xmlDbase.GetElementsByTagName("SmartQDb"))
                 {
-                    // Four values are given for three listed columns, so SQLite rejects the
-                    // statement and the method returns false.
                     cmd.CommandText = "INSERT INTO [SmartQDbTable]" +
                     "([SQDbID]," +
                     "[Name]," +
@@ -74,8 +72,6 @@ internal sealed class SmartQStorage
                     xmlNode.Attributes["Name"].Value.Replace("'", "''") +
                     "','" +
                     xmlNode.Attributes["Version"].Value.Replace("'", "''") +
-                    "','" +
-                    xmlNode.Attributes[StringTable.av(59402094)].Value.Replace("'", "''") +
                     "')";
                     cmd.ExecuteNonQuery();
 
@@ -136,8 +132,8 @@ internal sealed class SmartQStorage
                 sqlInsertCmd.CommandText = Constants.BEGIN_TRANSACTION;
                 sqlInsertCmd.ExecuteNonQuery();
 
-                //Get All Shortcuts which have the Tag
-                sqlInsertCmd.CommandText = "SELECT * FROM ShortcutTable WHERE Tags LIKE '%;' || @tag";
+                //Get the saved copy of the deleted shortcut, by its ID
+                sqlInsertCmd.CommandText = "SELECT * FROM [" + StringTable.av(59406094) + "] WHERE SID = @tag";
                 sqlInsertCmd.Parameters.AddWithValue("@tag", tmpSearchTag);
                 sqlReader = sqlInsertCmd.ExecuteReader();
                 if (sqlReader.HasRows)
@@ -253,7 +249,7 @@ internal sealed class SmartQStorage
                     sqlInsertCmd.CommandText = Constants.BEGIN_TRANSACTION;
                     sqlInsertCmd.ExecuteNonQuery();
 
-                    sqlInsertCmd.CommandText = "SELECT * FROM QBoxFolderTable WHERE FolderPath=@folderPath";
+                    sqlInsertCmd.CommandText = "SELECT * FROM [" + StringTable.av(59405853) + "] WHERE FID=@folderPath";
                     sqlInsertCmd.Parameters.AddWithValue("@folderPath", tmpSearchTag);
                     sqlReader = sqlInsertCmd.ExecuteReader();
                     if (sqlReader.HasRows)
@@ -757,9 +753,9 @@ internal sealed class SmartQStorage
                 string[] parts = qFolder.FolderPath.Split(new char[] { '/' });
                 if (parts != null && parts.Length > 0 && parts[parts.Length - 1] != qFolder.Name)
                 {
-                    // Replaces "/oldName" wherever it occurs, so an ancestor folder with the same
-                    // name also gets renamed in the path.
-                    qFolder.FolderPath = qFolder.FolderPath.Replace(Constants.FOLDER_SEPERATOR + parts[parts.Length - 1], Constants.FOLDER_SEPERATOR + qFolder.Name);
+                    // Only the last segment is renamed, so an ancestor folder with the same name
+                    // keeps its name in the path.
+                    qFolder.FolderPath = qFolder.FolderPath.Substring(0, qFolder.FolderPath.Length - parts[parts.Length - 1].Length) + qFolder.Name;
                 }
                 newPath = qFolder.FolderPath;
             }
@@ -771,7 +767,7 @@ internal sealed class SmartQStorage
                 // Reads column 2 (FolderPath) of the stored row to get the path from before the
                 // change, which the cascade needs as oldPath.
                 sqlReader = cmd.ExecuteReader(CommandBehavior.SingleRow);
-                if (sqlReader.HasRows)
+                if (sqlReader.Read())
                 {
                     oldPath = sqlReader[2].ToString();
                 }
@@ -1407,6 +1403,8 @@ internal sealed class SmartQStorage
             {
                 LogManager.GetInstance().SaveTraceLog(StringTable.av(59406079));
                 LogManager.GetInstance().SaveLogException(ex);
+                // Without its saved copy the row is kept rather than deleted.
+                return;
             }
 
             cmd.CommandText = "DELETE FROM [ShortcutTable] WHERE SID = '" + shortcut.ID + "'";
@@ -1467,8 +1465,8 @@ internal sealed class SmartQStorage
                                         qFolder.Note.Replace("'", "''") +
                                         StringTable.av(59406738);
                     cmd.ExecuteNonQuery();
-                    // Stores the folder ID under the "_QFolder" key, while RestoreFolders looks
-                    // rows up by FolderPath using those stored values.
+                    // Stores the folder ID under the "_QFolder" key, by which RestoreFolders
+                    // finds the saved row.
                     collection.Add(index.ToString() + "_QFolder", qFolder.ID);
                 }
             }
@@ -1476,6 +1474,8 @@ internal sealed class SmartQStorage
             {
                 LogManager.GetInstance().SaveTraceLog(StringTable.av(59406817));
                 LogManager.GetInstance().SaveLogException(ex);
+                // Without its saved copy the row is kept rather than deleted.
+                return;
             }
 
             cmd.CommandText = StringTable.av(59406807) + qFolder.FolderPath.Replace("'", "''") + "'";
@@ -1531,8 +1531,6 @@ internal sealed class SmartQStorage
                 cmd.ExecuteNonQuery();
             }
 
-            // The SQL text itself also contains END_TRANSACTION, so the transaction opened at the
-            // top is committed on the first insert, before any children are written.
             cmd.CommandText = "INSERT INTO [QBoxFolderTable] (" +
                                 "[Name]," +
                                 "[FolderPath]," +
@@ -1549,7 +1547,6 @@ internal sealed class SmartQStorage
                                 "','" +
                                 addQFolder.Note.Replace("'", "''") +
                                 "');" +
-                                Constants.END_TRANSACTION +
                                 "SELECT last_insert_rowid() as ID";
             string newID = cmd.ExecuteScalar().ToString();
             if (!string.IsNullOrEmpty(newID))
@@ -1800,9 +1797,7 @@ internal sealed class SmartQStorage
             {
                 while (sqlSearchConfigReader.Read())
                 {
-                    // Reads column 1, although the SearchConfigTable created here has only column
-                    // 0 (SearchTag); a table with that layout throws here.
-                    string tmpSearchTag = sqlSearchConfigReader[1].ToString();
+                    string tmpSearchTag = sqlSearchConfigReader[0].ToString();
                     SmartQDatabase.GetInstance().Tags.Add(tmpSearchTag);
                 }
             }
@@ -2001,7 +1996,7 @@ internal sealed class SmartQStorage
         // Only the first matching folder row is read; other rows with the same FolderPath are
         // ignored. If no row matches, nothing is added to the parent and the root is left
         // unchanged.
-        if (sqlReader.HasRows)
+        if (sqlReader.Read())
         {
             // Read the Database Fields
             bool highPriority = bool.Parse(sqlReader[3].ToString());
@@ -2067,10 +2062,9 @@ internal sealed class SmartQStorage
 
                 foreach (string childPath in parentPaths)
                 {
-                    // StartsWith alone would also match a sibling such as "Root/Docs2" under
-                    // "Root/Docs"; the Substring and Split then yield one segment from the wrong
-                    // parent, so that sibling can be loaded here.
-                    if (childPath.StartsWith(strParentPath) && childPath.Length > strParentPath.Length)
+                    // The separator keeps a sibling such as "Root/Docs2" from being taken as a
+                    // child of "Root/Docs".
+                    if (childPath.StartsWith(strParentPath + Constants.FOLDER_SEPERATOR) && childPath.Length > strParentPath.Length)
                     {
 
                         // Skips the separator after the parent path, so parent "Root" and child

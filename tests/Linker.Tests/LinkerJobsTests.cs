@@ -35,7 +35,7 @@ namespace Linker.Tests
             string dataFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), General.ApplicationName);
             Directory.CreateDirectory(dataFolder);
             File.Delete(Path.Combine(dataFolder, "config.sql"));
-            File.WriteAllText(Path.Combine(dataFolder, "SmartQDatabase.xml"), "<SmartQDatabase><Inbox><ShortcutList><Shortcut Name='imported.txt' FileName='"
+            File.WriteAllText(Path.Combine(dataFolder, "SmartQDatabase.xml"), "<SmartQDatabase><SmartQDb SQDbID='db1' Name='Linker' Version='1' /><Inbox><ShortcutList><Shortcut Name='imported.txt' FileName='"
                 + ImportedFile + "' IsHighPriority='false' IsNetworkTarget='false' /></ShortcutList></Inbox></SmartQDatabase>");
             ui = new Thread(() =>
             {
@@ -172,6 +172,45 @@ namespace Linker.Tests
         }
 
         [Fact]
+        public void DeletedFileDropsOnlyItsOwnInboxEntry()
+        {
+            WatchTestFolder();
+            string file = Path.Combine(app.Watched, "report.txt");
+            string longer = file + ".bak";
+            File.WriteAllText(file, "x");
+            File.WriteAllText(longer, "x");
+            Assert.True(app.WaitFor(() => Db.InboxItems.Shortcuts.Exists(s => s.FileName == longer)));
+
+            File.Delete(file);
+
+            Assert.True(app.WaitFor(() => !Db.InboxItems.Shortcuts.Exists(s => s.FileName == file)));
+            Assert.True(Db.InboxItems.Shortcuts.Exists(s => s.FileName == longer));
+        }
+
+        [Fact]
+        public void FolderMovedIntoWatchedFolderIsWatchedWithItsSubfolders()
+        {
+            WatchTestFolder();
+            string outside = Path.Combine(Path.GetTempPath(), "linker-new-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(outside, "sub"));
+            File.WriteAllText(Path.Combine(outside, "known.txt"), "x");
+            string moved = Path.Combine(app.Watched, Path.GetFileName(outside));
+            // A file of the new folder that is already in the Inbox cannot be added again.
+            app.Ui(() => Db.InboxItems.Shortcuts.Add(new Shortcut(Path.Combine(moved, "known.txt"), ShortcutType.Inbox), false, ShortcutType.Inbox, false, UpdateActions.None));
+
+            Directory.Move(outside, moved);
+            Assert.True(app.WaitFor(() => app.Tray.Monitor.ListSourceFolders.SearchSingleByPath(Path.Combine(moved, "sub")) != null));
+            Thread.Sleep(1500);
+            string later = Path.Combine(moved, "later.txt");
+            string deep = Path.Combine(moved, "sub", "deep.txt");
+            File.WriteAllText(later, "x");
+            File.WriteAllText(deep, "x");
+
+            Assert.True(app.WaitFor(() => Db.InboxItems.Shortcuts.Exists(s => s.FileName == later)));
+            Assert.True(app.WaitFor(() => Db.InboxItems.Shortcuts.Exists(s => s.FileName == deep)));
+        }
+
+        [Fact]
         public void FileAddedWhileClosedReachesInboxThroughOfflineComparison()
         {
             WatchTestFolder();
@@ -216,6 +255,26 @@ namespace Linker.Tests
         }
 
         [Fact]
+        public void QBoxSubfolderRenameKeepsTheSameNamedParentInItsPath()
+        {
+            QBoxTreeView tree = Tree();
+            app.Ui(() => tree.CreateNewFolder("Same", Db.QBoxItems.Root));
+            QFolder parent = Db.QBoxItems.Root.ChildFolders.Find(f => f.Name == "Same");
+            app.Ui(() => tree.CreateNewFolder("Same", parent));
+            QFolder child = parent.ChildFolders.Find(f => f.Name == "Same");
+
+            MethodInfo afterLabelEdit = typeof(QBoxTreeView).GetMethod("QBoxTreeView_AfterLabelEdit", BindingFlags.NonPublic | BindingFlags.Instance);
+            app.Ui(() =>
+            {
+                tree.SelectedNode = child.MyTreeNode;
+                tree.BeginRenameFolder();
+                afterLabelEdit.Invoke(tree, new object[] { tree, new NodeLabelEditEventArgs(child.MyTreeNode, "Other") });
+            });
+
+            Assert.Equal(parent.FolderPath + "/Other", child.FolderPath);
+        }
+
+        [Fact]
         public void TagCreatedInTreeFindsTaggedShortcuts()
         {
             QBoxTreeView tree = Tree();
@@ -227,6 +286,36 @@ namespace Linker.Tests
 
             Assert.Contains("work", Db.Tags);
             Assert.Contains(tagged, Db.InboxItems.Shortcuts.FindAllByTags(new List<string> { "work" }));
+        }
+
+        [Fact]
+        public void TagRenamedOrDeletedLeavesLongerTagsAlone()
+        {
+            QBoxTreeView tree = Tree();
+            Shortcut tagged = new Shortcut(Path.Combine(app.Watched, "net.txt"), ShortcutType.Inbox);
+            tagged.Tags = "networking work net";
+            app.Ui(() => { tree.CreateNewTag("work"); tree.CreateNewTag("net"); });
+            app.Ui(() => Db.InboxItems.Shortcuts.Add(tagged, false, ShortcutType.Inbox, false, UpdateActions.None));
+            FrmMain main = Db.InboxItems.MyGridView.MainForm;
+            ListView tags = Field<ListView>(main, "lvTagList");
+            MethodInfo afterLabelEdit = typeof(FrmMain).GetMethod("lvTagList_AfterLabelEdit", BindingFlags.NonPublic | BindingFlags.Instance);
+
+            app.Ui(() =>
+            {
+                int work = tags.Items.Cast<ListViewItem>().First(i => i.Text == "work").Index;
+                afterLabelEdit.Invoke(main, new object[] { tags, new LabelEditEventArgs(work, "job") });
+            });
+            Assert.Equal("networking job net", tagged.Tags);
+
+            // DeleteSelectedTags asks first; the timer answers Yes.
+            app.Ui(() =>
+            {
+                tags.SelectedItems.Clear();
+                tags.Items.Cast<ListViewItem>().First(i => i.Text == "net").Selected = true;
+                AnswerWindows(f => ClickButton(f, "Yes"));
+                tree.DeleteSelectedTags();
+            });
+            Assert.Equal("networking job", tagged.Tags.Trim());
         }
 
         [Fact]
@@ -297,6 +386,11 @@ namespace Linker.Tests
         public void OldXmlDatabaseIsImportedAtFirstStart()
         {
             Assert.True(Db.InboxItems.Shortcuts.Exists(s => s.FileName == app.ImportedFile));
+            using (System.Data.SQLite.SQLiteConnection conn = new System.Data.SQLite.SQLiteConnection("Data Source=" + app.Tray.DatabasePath))
+            {
+                conn.Open();
+                Assert.Equal("Linker", new System.Data.SQLite.SQLiteCommand("SELECT Name FROM SmartQDbTable WHERE SQDbID = 'db1'", conn).ExecuteScalar());
+            }
         }
 
         private static IEnumerable<TreeNode> EnumerateNodes(TreeNode node)

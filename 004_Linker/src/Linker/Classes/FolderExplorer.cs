@@ -212,9 +212,7 @@ namespace Linker.Classes
 
             if (!includeUSBDrives)
             {
-                // This query takes every Win32_DiskDrive, not only removable ones, so any drive
-                // letter that sits on a partition is skipped when includeUSBDrives is false.
-                ManagementObjectSearcher driveSearcher = new ManagementObjectSearcher("Select * from Win32_DiskDrive");
+                ManagementObjectSearcher driveSearcher = new ManagementObjectSearcher("Select * from Win32_DiskDrive WHERE InterfaceType='USB'");
                 foreach (ManagementObject drive in driveSearcher.Get())
                 {
                     foreach (ManagementObject partition in new ManagementObjectSearcher(string.Concat(@"Associators of {Win32_DiskDrive.DeviceID='",
@@ -286,8 +284,7 @@ namespace Linker.Classes
 
                         driveNode.Name = drive.RootDirectory.FullName;
                         driveNode.Text = drive.Name;
-                        // Tag holds a DirectoryInfo here. The special-folder nodes store a string,
-                        // so CreateDirectoryNodes on them gets a null directoryInfo.
+                        // Tag holds a DirectoryInfo here; the special-folder nodes store the path.
                         driveNode.Tag = drive.RootDirectory;
 
                         string driveName = drive.RootDirectory.FullName;
@@ -419,7 +416,7 @@ namespace Linker.Classes
         {
             try
             {
-                DirectoryInfo directoryInfo = parentNode.Tag as DirectoryInfo;
+                DirectoryInfo directoryInfo = parentNode.Tag as DirectoryInfo ?? new DirectoryInfo(parentNode.Tag.ToString());
                 // Removes the empty placeholder child added when the node was made. It expects the
                 // node to hold only that placeholder, so calling it twice would remove a real
                 // child.

@@ -851,6 +851,7 @@ namespace Linker.CustomControls
 			string titleString = "(?<=<title.*>)([\\s\\S]*)(?=</title>)";
 
 			// Only text/html responses are searched for a title; anything else yields the URL.
+			using (webResponse)
 			if (new List<string>(webResponse.Headers.AllKeys).Contains("Content-Type") &&
 				webResponse.Headers["Content-Type"].StartsWith("text/html"))
 			{
@@ -876,6 +877,10 @@ namespace Linker.CustomControls
 				catch
 				{
 					return url;
+				}
+				finally
+				{
+					x.Dispose();
 				}
 			}
 			return url;

@@ -20,9 +20,9 @@ namespace Linker.CustomControls
 			TreeNode tx,ty;
 			tx=x as TreeNode;
 			ty=y as TreeNode;
-			// A top-level x always sorts before y, so root entries are never reordered by text;
-			// only child nodes compare by Text.
-			if (tx.Level==0) return -1;
+			// Top-level nodes keep their order, one being added goes after them; only child nodes
+			// compare by Text.
+			if (tx.Level==0) return (tx.TreeView==null ? int.MaxValue : tx.Index).CompareTo(ty.TreeView==null ? int.MaxValue : ty.Index);
 			return String.Compare(tx.Text,ty.Text);
 		}
 	}

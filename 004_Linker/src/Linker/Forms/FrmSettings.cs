@@ -534,9 +534,8 @@ namespace Linker.Forms
                     this.lblWaitText.Visible = false;
 
                     this.LoadMySettings();
-                    this.ListFolders();
+                    this._watchedFoldersLoaded = this.ListFolders();
                     this.SetControlsEnabled(true, this.folderTab);
-                    this._watchedFoldersLoaded = true;
                 }
             }
             catch (Exception ex)

@@ -506,6 +506,7 @@ namespace Linker.Monitor
 
 						_sourceFolderSettings.NewSourceFolder(_databasePath, selSourceFolder);
 						_lstSourceFolders.Add(selSourceFolder);
+						AddWatcher(folderInfo.FullName);
 					}
 
 					// This one-second pause is presumably there to let a folder that was just
@@ -522,10 +523,9 @@ namespace Linker.Monitor
 						{
 							if (!smartQDatabase.InboxItems.Shortcuts.AddWhenNotInXBox(new Shortcut(fileInfo.FullName, ShortcutType.Inbox), null))
 							{
-								// If any file cannot be added, the method returns at once: the
-								// remaining files are not added and AddWatcher below is never
-								// reached for this folder.
-								return;
+								// A file that cannot be added is skipped; the others are still
+								// added and the folder still gets its watcher.
+								continue;
 							}
 
 							//Add Log Event
@@ -600,10 +600,9 @@ namespace Linker.Monitor
 		/// <param name="newFullPath"></param>
 		private void RenameWatchedSubFolders(string fullPath, string newFullPath)
 		{
-			// Contains matches the old path anywhere, so unrelated folders such as "C:\x2" when
-			// renaming "C:\x" are also rewritten. The list includes the renamed folder itself,
-			// which has already been updated by the caller.
-			List<SourceFoldersSettings.SourceFolderItem> folders = _lstSourceFolders.FindAll(delegate(SourceFoldersSettings.SourceFolderItem p) { return p.Path.Contains(fullPath); });
+			// Only folders under the old path are taken, so "C:\x2" stays when "C:\x" is renamed,
+			// and the renamed folder itself, already updated by the caller, is not taken again.
+			List<SourceFoldersSettings.SourceFolderItem> folders = _lstSourceFolders.FindAll(delegate(SourceFoldersSettings.SourceFolderItem p) { return p.Path.StartsWith(fullPath + Path.DirectorySeparatorChar); });
 			if (folders != null)
 			{
 				foreach (SourceFoldersSettings.SourceFolderItem subFolder in folders)
@@ -726,9 +725,8 @@ namespace Linker.Monitor
 			if (e.FullPath.EndsWith(StringTable.av(59399580)))
 				return;
 
-			// Create, change and rename handling is serialized on _sync, because watcher events
-			// arrive on thread-pool threads and share _lastProcessedFiles and the database. The
-			// delete handler does not take this lock.
+			// Create, change, rename and delete handling is serialized on _sync, because watcher
+			// events arrive on thread-pool threads and share _lastProcessedFiles and the database.
 			lock (this._sync)
 			{
 				this.ProcessOnFileCreated(sender, e);
@@ -887,7 +885,10 @@ namespace Linker.Monitor
 		{
 			if (e.FullPath.EndsWith(StringTable.av(59399580)))
 				return;
-			this.ProcessOnFileDeleted(sender, e);
+			lock (this._sync)
+			{
+				this.ProcessOnFileDeleted(sender, e);
+			}
 		}
 
 		public void ProcessOnFileDeleted(object sender, System.IO.FileSystemEventArgs e)
@@ -895,8 +896,8 @@ namespace Linker.Monitor
 			try
 			{
 				DeleteSourceFolderMonitor(e.FullPath);
-				// Prefix matching removes Inbox shortcuts for the deleted path and everything
-				// under it, which covers a deleted folder's contents. The file-name removal below
+				// Removes Inbox shortcuts for the deleted path and everything under it, which
+				// covers a deleted folder's contents. The file-name removal below
 				// only runs when the path is not excluded.
 				List<Shortcut> lstShortcut = smartQDatabase.InboxItems.Shortcuts.FindAllByFileNameStartingWith(e.FullPath);
 				foreach (Shortcut selectedShortcut in lstShortcut)

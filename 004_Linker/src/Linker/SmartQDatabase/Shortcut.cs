@@ -405,9 +405,8 @@ namespace Linker.SmartQDatabase
 
         internal void RemoveTag(string tagToBeDeleted)
         {
-            // IndexOf matches a substring, so a tag that is part of a longer tag can be found
-            // inside it and that part removed.
-            int tagIndex = this.tags.IndexOf(tagToBeDeleted);
+            // Tags are separated by spaces: only a whole tag matches, not part of a longer one.
+            int tagIndex = (" " + this.tags + " ").IndexOf(" " + tagToBeDeleted + " ");
             if (tagIndex > -1)
             {
                 int tagLenToBeDeleted;
@@ -434,12 +433,11 @@ namespace Linker.SmartQDatabase
 
         internal void ReplaceTag(string oldTag, string newTag)
         {
-            int tagIndex = this.tags.IndexOf(oldTag);
+            int tagIndex = (" " + this.tags + " ").IndexOf(" " + oldTag + " ");
             if (tagIndex > -1)
             {
-                // Replace changes every occurrence, including occurrences inside longer tags, not
-                // just the first match.
-                this.tags = this.tags.Replace(oldTag, newTag);
+                // Only the whole tag is replaced, not the same text inside longer tags.
+                this.tags = (" " + this.tags + " ").Replace(" " + oldTag + " ", " " + newTag + " ").Trim();
                 NotifyUpdate(UpdateActions.ScUpdateTags);
             }
         }

@@ -371,9 +371,13 @@ namespace Linker.SmartQDatabase
             return FindAll(e => e.FileName == fileName);
         }
 
+        /// <summary>
+        /// Shortcuts of the given path and of the files under it, when it is a folder; "C:\a"
+        /// takes "C:\a\b.txt" but not "C:\ab.txt".
+        /// </summary>
         public List<Shortcut> FindAllByFileNameStartingWith(string start)
         {
-            return FindAll(e => e.FileName.StartsWith(start));
+            return FindAll(e => e.FileName == start || e.FileName.StartsWith(start + System.IO.Path.DirectorySeparatorChar));
         }
 
         /// <summary>
