@@ -82,7 +82,7 @@ namespace ImportJPDatabase
 		public static bool IsFile(string fullPath)
 		{
 			if(string.IsNullOrEmpty(fullPath))
-				return true;
+				return false;
 			try
 			{
 				FileInfo info=new FileInfo(fullPath);
@@ -216,10 +216,12 @@ namespace ImportJPDatabase
 						// default value holds the description. A missing default value throws
 						// here, and the result is an empty string.
 						string progidStr = typeKey.GetValue("").ToString();
+						typeKey.Close();
 						RegistryKey descKey = root.OpenSubKey(progidStr);
 						if(descKey != null)
 						{
 							object descObj = descKey.GetValue("");
+							descKey.Close();
 							fileTypeDescription = (descObj == null)? "" : descObj.ToString();
 						}
 					} 
@@ -257,11 +259,13 @@ namespace ImportJPDatabase
 					// CurVer points a version-independent ProgID at the current versioned one,
 					// which holds the shell verbs.
 					RegistryKey curverKey = root.OpenSubKey(progidStr + @"\CurVer");
-					if(curverKey != null) progidStr = curverKey.GetValue("").ToString();
+					if(curverKey != null && curverKey.GetValue("") != null) progidStr = curverKey.GetValue("").ToString();
+					if(curverKey != null) curverKey.Close();
 					RegistryKey shellKey = root.OpenSubKey(progidStr + @"\shell");
 					if(shellKey != null)
 					{
 						string[] verbs = shellKey.GetSubKeyNames();
+						shellKey.Close();
 						foreach(string verb in verbs)
 						{
 							// Verb key names are matched without regard to case.
@@ -273,6 +277,7 @@ namespace ImportJPDatabase
 						}
 					}
 				}
+				if(extKey != null) extKey.Close();
 			}
 			return isPrintable;
 		}
@@ -290,6 +295,7 @@ namespace ImportJPDatabase
 			// Start also returns false when no new process was started, such as when an existing
 			// process handled the request.
 			if(process.Start()) result = true;
+			process.Dispose();
 			return result;
 		}
 

@@ -64,5 +64,12 @@ namespace Import.Tests
             }
             Assert.Equal(new[] { "/d/in||False|Checked", @"/d/bob's|\\srv\bob|True|Unchecked" }, rows);
         }
+
+        [Fact]
+        public void IsFileIsFalseWithoutAPath()
+        {
+            Assert.False(ImportJPDatabase.FileManager.IsFile(null));
+            Assert.False(ImportJPDatabase.FileManager.IsFile(""));
+        }
     }
 }
