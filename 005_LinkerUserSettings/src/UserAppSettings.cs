@@ -255,8 +255,8 @@ namespace LinkerUserSettings
         public static UserAppSettings GetInstance()
         {
             // Double-checked lock: threads that find instance already set skip the lock, and the
-            // inner check stops a second Read when two threads arrive together. If Read yields
-            // null, instance stays null and the next call reads again.
+            // inner check stops a second Read when two threads arrive together. Read never
+            // yields null, so instance is set by the first call.
             if (instance == null)
             {
                 lock (syncLock)
@@ -279,25 +279,10 @@ namespace LinkerUserSettings
         public bool Save()
         {
             byte[] writingBuffer;
+            bool saved;
 
             try
             {
-                // Once the settings go to the database, the XML file is moved aside, because Read
-                // prefers the XML file whenever it exists and would otherwise keep loading that
-                // older copy.
-                if (File.Exists(UserAppSettings.userAppSettingsFilePath))
-                {
-                    // File.Move throws when the target already exists, so an earlier backup is
-                    // deleted first; only the latest XML copy is kept.
-                    if (File.Exists(UserAppSettings.userAppSettingsFilePath + ".backup"))
-                    {
-                        File.Delete(UserAppSettings.userAppSettingsFilePath + ".backup");
-                    }
-
-                    File.Move(UserAppSettings.userAppSettingsFilePath, 
-                        UserAppSettings.userAppSettingsFilePath + ".backup");
-                }
-
                 using (MemoryStream memoryStream = new MemoryStream())
                 {
                     BinaryFormatter binaryFormatter = new BinaryFormatter();
@@ -313,14 +298,31 @@ namespace LinkerUserSettings
                 if (!UserAppSettings.UserAppSettingsTableExists())
                 {
                     // Insert the settings into the UserAppSettings table
-                    UserAppSettings.WriteToSqliteDatabaseFile(writingBuffer);
+                    saved = UserAppSettings.WriteToSqliteDatabaseFile(writingBuffer);
                 }
                 else
                 {
-                    // Update the values
-                    UserAppSettings.UpdateSqliteDatabaseFile(writingBuffer);
+                    // Update the values; a table without a row gets the row inserted
+                    saved = UserAppSettings.UpdateSqliteDatabaseFile(writingBuffer) ||
+                            UserAppSettings.WriteToSqliteDatabaseFile(writingBuffer);
                 }
-                return true;
+
+                // Once the settings are in the database, the XML file is moved aside, because Read
+                // prefers the XML file whenever it exists and would otherwise keep loading that
+                // older copy. When the database write failed, the XML file stays.
+                if (saved && File.Exists(UserAppSettings.userAppSettingsFilePath))
+                {
+                    // File.Move throws when the target already exists, so an earlier backup is
+                    // deleted first; only the latest XML copy is kept.
+                    if (File.Exists(UserAppSettings.userAppSettingsFilePath + ".backup"))
+                    {
+                        File.Delete(UserAppSettings.userAppSettingsFilePath + ".backup");
+                    }
+
+                    File.Move(UserAppSettings.userAppSettingsFilePath, 
+                        UserAppSettings.userAppSettingsFilePath + ".backup");
+                }
+                return saved;
             }
             catch
             {
@@ -362,10 +364,11 @@ namespace LinkerUserSettings
                 {
                     if (UserAppSettings.UserAppSettingsTableExists())
                     {
-                        // Read from the existing table
+                        // Read from the existing table; a table without a row, or with a blob
+                        // that cannot be read, gives a new, empty settings object
                         UserAppSettings userAppSettingsObject = 
                                         UserAppSettings.ReadFromSqliteDatabaseFile();
-                        return userAppSettingsObject;
+                        return userAppSettingsObject ?? new UserAppSettings();
                     }
                     else
                     {
@@ -587,8 +590,8 @@ namespace LinkerUserSettings
                 command.Parameters.Add("@param1", DbType.Binary).Value = bytes;
                 command.CommandText = "INSERT INTO [UserAppSettings] (UserAppSettings_Blob) VALUES (@param1)";
                 
-                string result = command.ExecuteScalar().ToString();
-                if (!string.IsNullOrEmpty(result))
+                int result = command.ExecuteNonQuery();
+                if (result > 0)
                 {
                     LogManager.GetInstance().SaveTraceLog("UserAppSettings SQLite insert successful");
                     return true;
@@ -620,7 +623,7 @@ namespace LinkerUserSettings
         /// with new object
         /// </summary>
         /// <param name="bytes">The byte buffer of the new UserAppSettings object to be saved</param>
-        /// <returns>Always false</returns>
+        /// <returns>True when a row was updated, otherwise false</returns>
         internal static bool UpdateSqliteDatabaseFile(byte[] bytes)
         {
             bool createdConnection = false;
@@ -649,7 +652,7 @@ namespace LinkerUserSettings
                 // There is no WHERE clause, so the blob of every row is replaced. This keeps all
                 // rows equal for the last-row-wins read.
                 command.CommandText = "UPDATE UserAppSettings SET UserAppSettings_Blob = @param1";
-                command.ExecuteNonQuery();
+                return command.ExecuteNonQuery() > 0;
             }
             catch (Exception e)
             {
@@ -667,7 +670,7 @@ namespace LinkerUserSettings
                 }
             }
 
-            // Save ignores this result; errors here are only logged.
+            // This is reached only after an error, which is logged.
             return false;
         }
     }

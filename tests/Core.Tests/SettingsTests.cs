@@ -1,4 +1,5 @@
 using System;
+using System.Data.SQLite;
 using System.IO;
 using System.Linq;
 using LinkerUserSettings;
@@ -24,6 +25,47 @@ namespace Core.Tests
 
             Assert.Equal(backupPath, read.BackupPath);
             Assert.Equal("*.tmp;~*", read.ExcludedFiles);
+        }
+
+        [Fact]
+        public void UserAppSettingsSaveThatCannotWriteFailsAndKeepsTheXmlSettings()
+        {
+            string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), General.ApplicationName);
+            Directory.CreateDirectory(folder);
+            string db = Path.Combine(folder, "LinkerData.db"), xml = Path.Combine(folder, "UserAppSettings.xml");
+            File.WriteAllText(xml, "<UserAppSettings><BackupPath>from-xml</BackupPath></UserAppSettings>");
+            // A damaged database file: SQLite opens it, and every statement then fails.
+            File.WriteAllText(db, new string('x', 4096));
+            try
+            {
+                Assert.False(UserAppSettings.GetInstance().Save());
+                Assert.Equal("from-xml", UserAppSettings.Read().BackupPath);
+            }
+            finally
+            {
+                File.Delete(db);
+                File.Delete(xml);
+                File.Delete(xml + ".backup");
+            }
+        }
+
+        [Fact]
+        public void UserAppSettingsTableWithoutARowReadsAnEmptyObjectAndSaves()
+        {
+            string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), General.ApplicationName);
+            Directory.CreateDirectory(folder);
+            string db = Path.Combine(folder, "LinkerData.db");
+            File.Delete(db);
+            using (SQLiteConnection conn = new SQLiteConnection("Data Source=" + db))
+            {
+                conn.Open();
+                new SQLiteCommand("CREATE TABLE UserAppSettings (UserAppSettings_Blob BLOB)", conn).ExecuteNonQuery();
+            }
+
+            Assert.NotNull(UserAppSettings.Read());
+            UserAppSettings.GetInstance().BackupPath = "saved-after-empty";
+            Assert.True(UserAppSettings.GetInstance().Save());
+            Assert.Equal("saved-after-empty", UserAppSettings.Read().BackupPath);
         }
 
         [Fact]
