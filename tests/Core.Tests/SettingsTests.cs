@@ -69,6 +69,13 @@ namespace Core.Tests
         }
 
         [Fact]
+        public void IsDirectoryIsFalseForAMissingPath()
+        {
+            Assert.True(FileManager.IsDirectory(Path.GetTempPath()));
+            Assert.False(FileManager.IsDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())));
+        }
+
+        [Fact]
         public void SourceFoldersSaveThenLoadGetsTheWatchedFolders()
         {
             string db = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".sql");
@@ -82,6 +89,42 @@ namespace Core.Tests
 
             Assert.Contains("/tmp/watched one", loaded);
             Assert.Contains("/tmp/o'brien", loaded);
+            File.Delete(db);
+        }
+
+        [Fact]
+        public void SourceFoldersKeepTheCheckedStateWhenLoadedAgain()
+        {
+            string db = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".sql");
+            SourceFoldersSettings store = new SourceFoldersSettings(db, null);
+            SourceFoldersSettings.SourceFolderItemList list = new SourceFoldersSettings.SourceFolderItemList();
+            list.Add(new SourceFoldersSettings.SourceFolderItem("/tmp/all") { CheckedState = SourceFoldersSettings.CheckedState.RootAndAllChildren });
+            list.Add(new SourceFoldersSettings.SourceFolderItem("/tmp/root") { CheckedState = SourceFoldersSettings.CheckedState.RootOnly });
+
+            store.SaveSourceFolders(db, list);
+            SourceFoldersSettings.SourceFolderItemList loaded = store.LoadWatchedFolders(db);
+
+            Assert.Equal(SourceFoldersSettings.CheckedState.RootAndAllChildren, loaded.SearchSingleByPath("/tmp/all").CheckedState);
+            Assert.Equal(SourceFoldersSettings.CheckedState.RootOnly, loaded.SearchSingleByPath("/tmp/root").CheckedState);
+            File.Delete(db);
+        }
+
+        [Fact]
+        public void NetworkSourceFolderIsUpdatedAndRemoved()
+        {
+            string db = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".sql");
+            SourceFoldersSettings store = new SourceFoldersSettings(db, null);
+            SourceFoldersSettings.SourceFolderItem share = new SourceFoldersSettings.SourceFolderItem("/mnt/z/docs", @"\\server\share\docs");
+            SourceFoldersSettings.SourceFolderItem moved = new SourceFoldersSettings.SourceFolderItem("/mnt/y/docs", @"\\server\share\docs");
+            SourceFoldersSettings.SourceFolderItemList list = new SourceFoldersSettings.SourceFolderItemList();
+            list.Add(share);
+            store.SaveSourceFolders(db, list);
+
+            store.UpdateSourceFolder(db, share, moved, SourceFoldersSettings.CheckedState.UpdateBoth);
+            Assert.NotNull(store.LoadWatchedFolders(db).SearchSingleByPath("/mnt/y/docs"));
+
+            store.RemoveSourceFolder(db, moved);
+            Assert.Null(store.LoadWatchedFolders(db).SearchSingleByPath("/mnt/y/docs"));
             File.Delete(db);
         }
     }

@@ -283,16 +283,19 @@ namespace LinkerUtil
 
 		/// <summary>
 		/// A stored true value skips the dialog and returns the constructor's default. A read
-		/// failure falls through to showing the dialog.
+		/// failure, or no registry key as with the showCheckbox overload, falls through to showing
+		/// the dialog.
 		/// </summary>
 		public new DialogResult ShowDialog()
 		{
-			RegistryKey registryKey = Registry.CurrentUser.CreateSubKey(_registryKey);
 			try
 			{
-				if (Convert.ToBoolean(registryKey.GetValue(_registryValue, false)))
+				using (RegistryKey registryKey = Registry.CurrentUser.CreateSubKey(_registryKey))
 				{
-					return _defaultResult;
+					if (Convert.ToBoolean(registryKey.GetValue(_registryValue, false)))
+					{
+						return _defaultResult;
+					}
 				}
 			}
 			catch
@@ -311,7 +314,10 @@ namespace LinkerUtil
 		{
 			try
 			{
-				Registry.CurrentUser.CreateSubKey(_registryKey).SetValue(_registryValue, checkBox1.Checked);
+				using (RegistryKey registryKey = Registry.CurrentUser.CreateSubKey(_registryKey))
+				{
+					registryKey.SetValue(_registryValue, checkBox1.Checked);
+				}
 			}
 			catch
 			{

@@ -19,9 +19,9 @@ namespace LinkerUtil
         public static bool IsDirectory(string fullPath)
         {
             // The attributes of a path that does not exist come back as -1, which has every bit
-            // set, so a missing path also reports as a directory.
+            // set, so a missing path is ruled out by Exists first.
             DirectoryInfo info = new DirectoryInfo(fullPath);
-            if ((info.Attributes & FileAttributes.Directory) == FileAttributes.Directory)
+            if (info.Exists && (info.Attributes & FileAttributes.Directory) == FileAttributes.Directory)
             {
                 return true;
             }
@@ -369,10 +369,10 @@ namespace LinkerUtil
                 if (key != null && key.GetValue(string.Empty) != null)
                 {
                     string keyName = key.GetValue(string.Empty).ToString();
-                    // If the ProgID has a ShellNew subkey, its default value replaces the class
-                    // name whose verbs are searched.
+                    // If the ProgID has a ShellNew subkey with a default value, that value replaces
+                    // the class name whose verbs are searched.
                     RegistryKey keyShell = keyClass.OpenSubKey(keyName + @"\ShellNew");
-                    if (keyShell != null)
+                    if (keyShell != null && keyShell.GetValue(string.Empty) != null)
                     {
                         keyName = keyShell.GetValue(string.Empty).ToString();
                     }

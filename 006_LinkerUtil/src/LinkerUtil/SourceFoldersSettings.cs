@@ -143,11 +143,12 @@ namespace LinkerUtil
 				this.mNetworkPath = networkPath;
 				this.mIsNetworkPath = isNetworkPath;
 
-				if (checkedState.ToLower() == "root")
+				// The inserts store the state's enum name, such as RootOnly.
+				if (checkedState.ToLower() == "root" || checkedState == CheckedState.RootOnly.ToString())
 					this.mCheckedState = CheckedState.RootOnly;
-				else if (checkedState.ToLower() == "all")
+				else if (checkedState.ToLower() == "all" || checkedState == CheckedState.RootAndAllChildren.ToString())
 					this.mCheckedState = CheckedState.RootAndAllChildren;
-				else if (checkedState.ToLower() == "partial")
+				else if (checkedState.ToLower() == "partial" || checkedState == CheckedState.RootAndPartialChildren.ToString())
 					this.mCheckedState = CheckedState.RootAndPartialChildren;
 				else
 					this.mCheckedState = CheckedState.None;
@@ -373,20 +374,20 @@ namespace LinkerUtil
 				sqlCmd = new SQLiteCommand();
 				sqlCmd.Connection = sqlCon;
 
-				// Network folders are looked up by their NetworkPath in the Path column. Local
-				// folders are looked up by Path.
+				// Network folders are looked up by their NetworkPath in the NetworkPath column.
+				// Local folders are looked up by Path.
 				if (sourceFolder.IsNetworkPath)
 				{
 					//the drive is a network drive.
 					//check if the Network path is already included
-					sqlCmd.CommandText = "SELECT Path FROM tblSourceFolders WHERE Path='" + sourceFolder.NetworkPath.Replace("'", "''") + "'";
+					sqlCmd.CommandText = "SELECT Path FROM tblSourceFolders WHERE NetworkPath='" + sourceFolder.NetworkPath.Replace("'", "''") + "'";
 
 					// The delete only runs when a matching row exists, so removing an unknown
 					// folder does nothing.
 					if (sqlCmd.ExecuteScalar() != null)
 					{
 						//Key already exist
-						sqlCmd.CommandText = "DELETE FROM tblSourceFolders Where Path = '" + sourceFolder.NetworkPath.Replace("'", "''") + "'";
+						sqlCmd.CommandText = "DELETE FROM tblSourceFolders Where NetworkPath = '" + sourceFolder.NetworkPath.Replace("'", "''") + "'";
 						sqlCmd.ExecuteNonQuery();
 					}
 				}
@@ -462,7 +463,7 @@ namespace LinkerUtil
 					if (item.IsNetworkPath)
 					{
 						//the folder is a network folder
-						sqlCmd.CommandText = "SELECT Path FROM tblSourceFolders WHERE Path='" + item.NetworkPath.Replace("'", "''") + "'";
+						sqlCmd.CommandText = "SELECT Path FROM tblSourceFolders WHERE NetworkPath='" + item.NetworkPath.Replace("'", "''") + "'";
 					}
 					else
 					{
@@ -545,7 +546,7 @@ namespace LinkerUtil
 				if (sourceFolderItem.IsNetworkPath)
 				{
 					//the folder is a network folder
-					sqlCmd.CommandText = "SELECT Path FROM tblSourceFolders WHERE Path='" + sourceFolderItem.NetworkPath.Replace("'", "''") + "'";
+					sqlCmd.CommandText = "SELECT Path FROM tblSourceFolders WHERE NetworkPath='" + sourceFolderItem.NetworkPath.Replace("'", "''") + "'";
 				}
 				else
 				{
@@ -607,7 +608,7 @@ namespace LinkerUtil
 				if (oldSourceFolder.IsNetworkPath)
 				{
 					//the old source folder uses UNC
-					sqlCmd.CommandText = "SELECT Path FROM tblSourceFolders WHERE Path='" + oldSourceFolder.NetworkPath.Replace("'", "''") + "'";
+					sqlCmd.CommandText = "SELECT Path FROM tblSourceFolders WHERE NetworkPath='" + oldSourceFolder.NetworkPath.Replace("'", "''") + "'";
 				}
 				else
 				{
