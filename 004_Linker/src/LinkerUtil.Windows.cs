@@ -9,9 +9,9 @@ sealed class OsVersionChecks
     public static bool IsWindowsXpOrLater()
     {
         OperatingSystem osInfo = Environment.OSVersion;
-        // Major 5 counts only with minor 1, so 5.2 is rejected though 6 and above pass.
+        // Major 5 counts from minor 1 (XP) on, so 5.0 is rejected and 5.2, 6 and above pass.
         return osInfo.Platform == PlatformID.Win32NT &&
-               (osInfo.Version.Major > 5 || (osInfo.Version.Major == 5 && osInfo.Version.Minor == 1));
+               (osInfo.Version.Major > 5 || (osInfo.Version.Major == 5 && osInfo.Version.Minor >= 1));
     }
     public static bool IsWindowsVistaOrLater()
     {

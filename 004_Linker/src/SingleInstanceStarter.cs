@@ -45,6 +45,11 @@ static class SingleInstanceStarter
                 {
                     mutexCreated = mutex.WaitOne(1000, false);
                 }
+                catch (AbandonedMutexException)
+                {
+                    // A copy that ended without releasing the mutex leaves it to this one.
+                    mutexCreated = true;
+                }
                 catch { }
 
                 if (mutexCreated)

@@ -20,6 +20,8 @@ sealed class TransparentLinkLabel : System.Windows.Forms.LinkLabel
     public void SetBackgroundMode(int value)
     {
         borderWidth = value;
+        if (IsHandleCreated)
+            RecreateHandle();
     }
 
     //Override the Createparams property. This code is called before the control is drawn and allows

@@ -129,8 +129,8 @@ namespace Linker.Classes
         /// <summary>
         /// Copies the tree recursively, skipping files whose extension, dot included (e.g. ".tmp"),
         /// matches exactly with case counted. File.Copy does not overwrite, so an existing
-        /// destination file stops the copy; that subtree then returns false, but the caller's loop
-        /// still goes on.
+        /// destination file stops the copy; that subtree then returns false, the caller's loop
+        /// still goes on, and the caller returns false too.
         /// </summary>
         public static bool CopyFolder(string sourceFolder, string destFolder, string excludedExtension)
         {
@@ -150,14 +150,16 @@ namespace Linker.Classes
                     }
                 }
                 string[] folders = Directory.GetDirectories(sourceFolder);
+                bool copiedAll = true;
                 foreach (string folder in folders)
                 {
                     string name = Path.GetFileName(folder);
                     string dest = Path.Combine(destFolder, name);
-                    CopyFolder(folder, dest, excludedExtension);
+                    if (!CopyFolder(folder, dest, excludedExtension))
+                        copiedAll = false;
                 }
 
-                return true;
+                return copiedAll;
             }
             catch (Exception ex)
             {

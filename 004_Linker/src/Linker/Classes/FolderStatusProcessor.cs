@@ -60,15 +60,16 @@ namespace Linker.Classes
             }
             else
             {
-                // Any failure while reading the source folder list is swallowed. The list then
+                // Any failure while reading the source folder list is logged. The list then
                 // stays null and nothing is processed.
                 try
                 {
                     lst = m_sender.Monitor.ListSourceFolders;
                     _AfterApplyNoLinker = ConfigHelper.RemoveItemsNoLinkerYes(lst, true);
                 }
-                catch
+                catch (Exception ex)
                 {
+                    LogManager.GetInstance().SaveLogException(ex);
                 }
             }
 

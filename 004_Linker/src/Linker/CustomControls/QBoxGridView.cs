@@ -107,7 +107,7 @@ namespace Linker.CustomControls
                         {
                             MyTreeView.CreateUrlShortcut(droppedData, SmartQDatabase.SmartQDatabase.GetInstance().UntaggedItems);
                         }
-                        else if (MyTreeView.SelectedNode.Tag != null)
+                        else if (MyTreeView.SelectedNode != null && MyTreeView.SelectedNode.Tag != null)
                         {
                             MyTreeView.CreateUrlShortcut(droppedData, MyTreeView.SelectedNode.Tag);
                         }

@@ -410,7 +410,7 @@ namespace Linker.CustomControls
 						// editing below level 0.
 						QFolder pqb = e.Node.Parent.Tag as QFolder;
 						TreeNode tn = e.Node.Parent;
-						string parentKey = e.Node.Name;
+						string parentKey = selectedFolder.Name;
 						tn.Nodes.Clear();
 						AddQBoxFoldersToTreeView(tn, pqb);
 						// Rebuilding replaced the child nodes, so the edited node is looked up
@@ -443,14 +443,14 @@ namespace Linker.CustomControls
 			TreeViewHitTestInfo hitTest = HitTest(e.Location);
 			if (hitTest.Node != null)
 			{
-				// When the pointer stays on the node already highlighted, its colour is the
-				// highlight, so the saved original colour is kept instead of being overwritten.
+				// The node highlighted last gets its own colour back before the hovered node's
+				// colour is saved; a colour that is the highlight is not saved as an original.
+				if (this.lastNode != null)
+					this.lastNode.BackColor = this.tmpColor;
 				if (hitTest.Node.BackColor != this.lightColor)
 				{
 					this.tmpColor = hitTest.Node.BackColor;
 				}
-				if (this.lastNode != null)
-					this.lastNode.BackColor = this.tmpColor;
 				hitTest.Node.BackColor = lightColor;
 				this.lastNode = hitTest.Node;
 			}

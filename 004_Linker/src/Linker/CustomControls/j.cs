@@ -71,6 +71,7 @@ namespace Linker.CustomControls
             // Responde al evento de antes de expandir el Nodo asignándole sus hijos
             this.BeforeExpand += (sender, e) =>
             {
+                var wasExpanding = this.isExpanding;
                 try
                 {
                     // Bloquear los metodos de chequeo de los nodos hijos
@@ -95,7 +96,7 @@ namespace Linker.CustomControls
                 }
                 finally
                 {
-                    this.isExpanding = false;
+                    this.isExpanding = wasExpanding;
                 }
             };
 
@@ -400,7 +401,7 @@ namespace Linker.CustomControls
         {
             // Antes de Checkear! Verificar si hay muchos subdirectorios.
 
-            if (this.isCheckSuppressed || this.isExpanding)
+            if (this.isCheckSuppressed || (this.isExpanding && e.Action == TreeViewAction.Unknown))
                 return;
             var isNetworkFolder = false;
             Forms.FrmSettings main = null;
@@ -454,7 +455,7 @@ namespace Linker.CustomControls
         private void OnAfterCheck(object sender, TreeViewEventArgs e)
         {
             // Despues de checkear! Aca voy a agregar o quitar los SourceFolders de la configuración
-            if (this.isCheckSuppressed || this.isExpanding)
+            if (this.isCheckSuppressed || (this.isExpanding && e.Action == TreeViewAction.Unknown))
                 return;
             var isNetworkFolder = true;
             Forms.FrmSettings sqbox = null;

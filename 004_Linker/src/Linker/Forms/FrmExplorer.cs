@@ -708,7 +708,8 @@ namespace Linker.Forms {
             SizeF size = e.Graphics.MeasureString( text, e.Font );
             // The header text is drawn 5 pixels below the top of the header. The sort arrow is
             // placed right after the measured text width.
-            e.Graphics.DrawString( text, e.Font, new SolidBrush( e.ForeColor ), rec.X, e.Bounds.Y + 5, formatLeft );
+            using( SolidBrush foreBrush = new SolidBrush( e.ForeColor ) )
+                e.Graphics.DrawString( text, e.Font, foreBrush, rec.X, e.Bounds.Y + 5, formatLeft );
 
             Font arrowBoldFont;
             // Only the column that is currently sorted gets an arrow.
@@ -718,9 +719,9 @@ namespace Linker.Forms {
                 try {
                     // Set the appropriate sort arrow depending on the sort order.
                     if( this.mClsListViewColumnSorter.SortOrder == SortOrder.Ascending ) {
-                        e.Graphics.DrawString( "◳◤", arrowBoldFont, new SolidBrush( Color.Blue ), e.Bounds.X + size.Width, e.Bounds.Y + 5, formatLeft );
+                        e.Graphics.DrawString( "◳◤", arrowBoldFont, Brushes.Blue, e.Bounds.X + size.Width, e.Bounds.Y + 5, formatLeft );
                     } else if( this.mClsListViewColumnSorter.SortOrder == SortOrder.Descending ) {
-                        e.Graphics.DrawString( "◰◤", arrowBoldFont, new SolidBrush( Color.Blue ), e.Bounds.X + size.Width, e.Bounds.Y + 5, formatLeft );
+                        e.Graphics.DrawString( "◰◤", arrowBoldFont, Brushes.Blue, e.Bounds.X + size.Width, e.Bounds.Y + 5, formatLeft );
                     }
                 } finally {
                     // The arrow font is created on every header paint, so it is disposed each
@@ -728,6 +729,7 @@ namespace Linker.Forms {
                     arrowBoldFont.Dispose();
                 }
             }
+            formatLeft.Dispose();
         }
 
         /// <summary>

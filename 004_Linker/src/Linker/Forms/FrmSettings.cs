@@ -137,6 +137,7 @@ namespace Linker.Forms
                             this._frmMain.lstInbox.BackgroundImage = null;
                             this._frmMain.lstInbox.Invalidate();
                         }
+                        key.Close();
                     }
                     catch { }
                 }
@@ -185,11 +186,13 @@ namespace Linker.Forms
                     // Writing the value under the user's Run key makes Windows start the
                     // executable at logon. Deleting it with throwOnMissingValue false is harmless
                     // when the value is absent.
-                    Registry.CurrentUser.CreateSubKey(@"Software\Microsoft\Windows\CurrentVersion\Run").SetValue("SmartQ", Application.ExecutablePath, RegistryValueKind.String);
+                    using (RegistryKey runKey = Registry.CurrentUser.CreateSubKey(@"Software\Microsoft\Windows\CurrentVersion\Run"))
+                        runKey.SetValue("SmartQ", Application.ExecutablePath, RegistryValueKind.String);
                 }
                 else
                 {
-                    Registry.CurrentUser.CreateSubKey(@"Software\Microsoft\Windows\CurrentVersion\Run").DeleteValue("SmartQ", false);
+                    using (RegistryKey runKey = Registry.CurrentUser.CreateSubKey(@"Software\Microsoft\Windows\CurrentVersion\Run"))
+                        runKey.DeleteValue("SmartQ", false);
                 }
 
                 this.lblWaitText.Visible = false;
@@ -285,8 +288,8 @@ namespace Linker.Forms
 
                 sourceFoldersSettings = new SourceFoldersSettings(this._frmTray.DatabasePath, LinkerUserSettings.UserAppSettings.GetInstance().BackupPath);
 
-                // Each call replaces _oldWatchedFolderList with the stored folders, while line 261
-                // appends to the shared new list.
+                // Each call replaces _oldWatchedFolderList with the stored folders, and the shared
+                // new list and the tree start again from them below.
                 this._oldWatchedFolderList = sourceFoldersSettings.LoadWatchedFolders(this._frmTray.DatabasePath);
 
                 // _cancelWork is set by the close button. The DoEvents calls and the UI work
@@ -296,7 +299,9 @@ namespace Linker.Forms
 
                 // The new list starts as a copy of the stored folders, so anything not unchecked
                 // is kept unchanged.
+                this._newWatchedFolderList.Clear();
                 this._newWatchedFolderList.AddRange(this._oldWatchedFolderList);
+                this.dirTreeFolders.Nodes.Clear();
 
                 if (this._cancelWork)
                     return false;

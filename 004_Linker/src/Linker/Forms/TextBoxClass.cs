@@ -110,7 +110,9 @@ namespace Linker.Forms
                             {
                                 if (!tbx_contained.Focused)
                                 {
-                                    g.DrawString(noText, new Font(tbx_contained.Font, FontStyle.Italic), new SolidBrush(tbx_contained.ForeColor), new PointF(3, 3));
+                                    using (Font hintFont = new Font(tbx_contained.Font, FontStyle.Italic))
+                                    using (SolidBrush hintBrush = new SolidBrush(tbx_contained.ForeColor))
+                                        g.DrawString(noText, hintFont, hintBrush, new PointF(3, 3));
                                     // The icon is a square of side Height minus 8 set against the
                                     // right edge; for Height 24 it is 16 pixels at x = Width - 20.
                                     g.DrawImage(AppResources.search, tbx_contained.Width - tbx_contained.Height + 4, 4, tbx_contained.Height - 8, tbx_contained.Height - 8);
@@ -125,14 +127,16 @@ namespace Linker.Forms
                         {
 
 
-                            g.FillRectangle(new SolidBrush(tbx_contained.BackColor), tbx_contained.Location.X, tbx_contained.Location.Y, tbx_contained.Width, tbx_contained.Height);
+                            using (SolidBrush backBrush = new SolidBrush(tbx_contained.BackColor))
+                                g.FillRectangle(backBrush, tbx_contained.Location.X, tbx_contained.Location.Y, tbx_contained.Width, tbx_contained.Height);
                             g.DrawImage(AppResources.search_clear, tbx_contained.Width - tbx_contained.Height + 1, 1, tbx_contained.Height - 1, tbx_contained.Height - 1);
 
                         }
 
 
 
-                        g.DrawRectangle(new Pen(Color.FromKnownColor(KnownColor.SteelBlue)), 0, 0, tbx_contained.Width - 1, tbx_contained.Height - 1);
+                        using (Pen borderPen = new Pen(Color.FromKnownColor(KnownColor.SteelBlue)))
+                            g.DrawRectangle(borderPen, 0, 0, tbx_contained.Width - 1, tbx_contained.Height - 1);
 
                     }
                     catch (Exception ex)

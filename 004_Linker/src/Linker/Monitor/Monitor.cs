@@ -251,7 +251,8 @@ namespace Linker.Monitor
 						{
 							// Indices are removed from last to first so earlier RemoveAt calls do
 							// not shift the positions still waiting to be removed. This only works
-							// if idxRemovedPaths is in ascending order.
+							// if idxRemovedPaths is in ascending order, so it is sorted first.
+							idxRemovedPaths.Sort();
 							for (int i = idxRemovedPaths.Count - 1; i > -1; i--)
 							{
 								missingPaths.RemoveAt(idxRemovedPaths[i]);
@@ -670,8 +671,9 @@ namespace Linker.Monitor
                         {
                             this.AddWatcher(watcher.Path);
 							LogManager.GetInstance().SaveTraceLog(StringTable.av(59398777) + watcher.Path);
-                            // The old watcher is disposed but stays in _lstFolderWatchers, while
-                            // the new one is added next to it.
+                            // The old watcher is taken out of _lstFolderWatchers and disposed,
+                            // while the new one is added in its place.
+                            _lstFolderWatchers.Remove(watcher);
                             watcher.Dispose();
                         }
                         catch { }
@@ -703,6 +705,7 @@ namespace Linker.Monitor
 					{
 						this.AddWatcher(watcher.Path);
 						LogManager.GetInstance().SaveTraceLog(StringTable.av(59398777) + watcher.Path);
+						_lstFolderWatchers.Remove(watcher);
 						watcher.Dispose();
 					}
 					catch { }

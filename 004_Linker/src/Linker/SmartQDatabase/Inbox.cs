@@ -62,6 +62,7 @@ namespace Linker.SmartQDatabase
                     key.SetValue("Backup", true);
                     SmartQDatabase.GetInstance().InboxItems.MyGridView.BackgroundImage = null;
                 }
+                key.Close();
             }
             catch { }
         }

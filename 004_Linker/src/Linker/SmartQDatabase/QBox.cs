@@ -107,6 +107,7 @@ namespace Linker.SmartQDatabase
                     key.SetValue("Backup", true);
                     SmartQDatabase.GetInstance().QBoxItems.MyGridView.BackgroundImage = null;
                 }
+                key.Close();
             }
             catch { }
             // A null or empty ID keeps the previous id. int.Parse is outside the try, so a

@@ -405,9 +405,9 @@ namespace Linker.SmartQDatabase
             // back sorted.
             var tagList = GetTagListFromTagString(source.Tags);
             tagList.AddRange(GetTagListFromTagString(target.Tags));
-            // Distinct keeps first occurrences, and the list is already sorted, so the result
-            // stays sorted with no further Sort call.
+            // Distinct keeps first occurrences; the two sorted lists joined are sorted again.
             tagList = tagList.Distinct().ToList();
+            tagList.Sort();
 
             target.Tags = GetTagStringFromTagList(tagList);
             return target;
