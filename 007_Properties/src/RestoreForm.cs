@@ -30,7 +30,7 @@ public sealed class RestoreForm : System.Windows.Forms.Form
             }
             else
             {
-                Application.Exit();
+                Environment.Exit(0);
             }
             return;
         }
