@@ -188,6 +188,27 @@ namespace Linker.Tests
         }
 
         [Fact]
+        public void RenamedFolderLeavesTheSiblingThatStartsLikeIt()
+        {
+            WatchTestFolder();
+            string notes = Path.Combine(app.Watched, "notes");
+            string sibling = Path.Combine(app.Watched, "notes2");
+            Directory.CreateDirectory(notes);
+            Directory.CreateDirectory(sibling);
+            Assert.True(app.WaitFor(() => app.Tray.Monitor.ListSourceFolders.SearchSingleByPath(sibling) != null));
+            string file = Path.Combine(sibling, "kept.txt");
+            File.WriteAllText(file, "x");
+            Assert.True(app.WaitFor(() => Db.InboxItems.Shortcuts.Exists(s => s.FileName == file)));
+
+            string papers = Path.Combine(app.Watched, "papers");
+            Directory.Move(notes, papers);
+
+            Assert.True(app.WaitFor(() => app.Tray.Monitor.ListSourceFolders.SearchSingleByPath(papers) != null));
+            Assert.NotNull(app.Tray.Monitor.ListSourceFolders.SearchSingleByPath(sibling));
+            Assert.True(Db.InboxItems.Shortcuts.Exists(s => s.FileName == file));
+        }
+
+        [Fact]
         public void FolderMovedIntoWatchedFolderIsWatchedWithItsSubfolders()
         {
             WatchTestFolder();
@@ -229,6 +250,8 @@ namespace Linker.Tests
         {
             QBoxTreeView tree = Tree();
             QFolder root = Db.QBoxItems.Root;
+            // The fixed top-level nodes keep their order, the QBox root first.
+            Assert.Same(root.MyTreeNode, app.Ui(() => tree.Nodes[0]));
 
             app.Ui(() => tree.CreateNewFolder("Projects", root));
             QFolder folder = root.ChildFolders.Find(f => f.Name == "Projects");
