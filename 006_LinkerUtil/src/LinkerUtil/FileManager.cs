@@ -321,10 +321,12 @@ namespace LinkerUtil
                                 object registryValue = shellOpenMethod.GetValue(string.Empty);
                                 strFileType = registryValue == null
                                     ? string.Empty : registryValue.ToString();
+                                shellOpenMethod.Close();
                             }
                         }
                         else
                             strFileType = string.Empty;
+                        openMethod.Close();
                     }
 
                     // When the registry gives no description, it is built from the extension in
@@ -376,10 +378,13 @@ namespace LinkerUtil
                     {
                         keyName = keyShell.GetValue(string.Empty).ToString();
                     }
+                    if (keyShell != null)
+                        keyShell.Close();
                     RegistryKey keyVerbs = keyClass.OpenSubKey(keyName + @"\Shell");
                     if (keyVerbs != null)
                     {
                         string[] verbNames = keyVerbs.GetSubKeyNames();
+                        keyVerbs.Close();
                         foreach (string verbName in verbNames)
                         {
                             // Either a "print" or a "printto" verb makes the type printable.
@@ -391,6 +396,8 @@ namespace LinkerUtil
                         }
                     }
                 }
+                if (key != null)
+                    key.Close();
             }
             return result;
         }
@@ -410,6 +417,7 @@ namespace LinkerUtil
             {
                 result = true;
             }
+            process.Dispose();
             return result;
         }
 

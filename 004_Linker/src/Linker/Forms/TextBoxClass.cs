@@ -128,7 +128,7 @@ namespace Linker.Forms
 
 
                             using (SolidBrush backBrush = new SolidBrush(tbx_contained.BackColor))
-                                g.FillRectangle(backBrush, tbx_contained.Location.X, tbx_contained.Location.Y, tbx_contained.Width, tbx_contained.Height);
+                                g.FillRectangle(backBrush, 0, 0, tbx_contained.Width, tbx_contained.Height);
                             g.DrawImage(AppResources.search_clear, tbx_contained.Width - tbx_contained.Height + 1, 1, tbx_contained.Height - 1, tbx_contained.Height - 1);
 
                         }
