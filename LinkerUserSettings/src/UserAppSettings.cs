@@ -355,9 +355,7 @@ namespace LinkerUserSettings
                     // Save later moves it.
                     using (FileStream fileStream = new FileStream(UserAppSettings.userAppSettingsFilePath, FileMode.Open))
                     {
-                        UserAppSettings userAppSettings =
-                            (UserAppSettings)xmlSerializer.Deserialize(fileStream);
-                        return userAppSettings;
+                        return (UserAppSettings)xmlSerializer.Deserialize(fileStream);
                     }
                 }
                 else
@@ -366,19 +364,14 @@ namespace LinkerUserSettings
                     {
                         // Read from the existing table; a table without a row, or with a blob
                         // that cannot be read, gives a new, empty settings object
-                        UserAppSettings userAppSettingsObject = 
-                                        UserAppSettings.ReadFromSqliteDatabaseFile();
-                        return userAppSettingsObject ?? new UserAppSettings();
+                        return UserAppSettings.ReadFromSqliteDatabaseFile() ?? new UserAppSettings();
                     }
                     else
                     {
-                        // New, empty settings object 
-                        UserAppSettings userAppSettingsObject = new UserAppSettings();
-                        // This object keeps the field initial values (empty strings, zero sizes,
-                        // DateTime.MinValue), not the Reset values; callers who want those must
-                        // call Reset.
-                        return userAppSettingsObject;
-                       
+                        // New, empty settings object; it keeps the field initial values (empty
+                        // strings, zero sizes, DateTime.MinValue), not the Reset values; callers
+                        // who want those must call Reset.
+                        return new UserAppSettings();
                     }
                 }
             }
@@ -388,8 +381,7 @@ namespace LinkerUserSettings
                 // object, and the next Save then writes that object over the stored settings.
                 LogManager.GetInstance().SaveLogException(e);
                 // New, empty settings object
-                UserAppSettings userAppSettingsObject = new UserAppSettings();
-                return userAppSettingsObject;
+                return new UserAppSettings();
             }
         }
 
