@@ -13,10 +13,10 @@ public sealed class RestoreForm : System.Windows.Forms.Form
     private System.Windows.Forms.Button btnOk;
     private System.Windows.Forms.Button btnCancel;
     private System.Windows.Forms.ListBox lbBackup;
-    private bool bRestoreTool_Visible;
+    private bool bStartedWithoutArguments;
     private string strBackupWarehouse = string.Empty;
     private string strMainExecuteFilePath = string.Empty;
-    private string strRestoreQuery = string.Empty;
+    private string strMainApplicationPath = string.Empty;
 
     public RestoreForm(string[] sCmdLine)
     {
@@ -26,7 +26,7 @@ public sealed class RestoreForm : System.Windows.Forms.Form
         {
             if (sCmdLine.Length == 0)
             {
-                this.bRestoreTool_Visible = true;
+                this.bStartedWithoutArguments = true;
             }
             else
             {
@@ -125,7 +125,7 @@ public sealed class RestoreForm : System.Windows.Forms.Form
         TopMost = true;
         Load += new EventHandler((sender, e) =>
         {
-            this.Frm_Main_Shown();
+            this.RestoreForm_Load();
         });
 
         ResumeLayout(false);
@@ -176,7 +176,7 @@ public sealed class RestoreForm : System.Windows.Forms.Form
 
         LogManager.GetInstance().SaveTraceLog("Select Backup path:" + this.strBackupWarehouse);
         
-        IApplicationLauncher();
+        LaunchApplication();
 
         this.Close();
 
@@ -188,24 +188,24 @@ public sealed class RestoreForm : System.Windows.Forms.Form
     /// <summary>
     ///  Application Launcher
     /// </summary>
-    private void IApplicationLauncher()
+    private void LaunchApplication()
     {
 
         try
         {
 
-            if (!bRestoreTool_Visible)
+            if (!bStartedWithoutArguments)
             {
                 LogManager.GetInstance().SaveTraceLog("****Will launch Application Launcher****.");
             }
             
 
-            Process.Start(this.strRestoreQuery, "auto_start_restore");
+            Process.Start(this.strMainApplicationPath, "auto_start_restore");
 
             Thread.Sleep(3000);
 
 
-                    if (!bRestoreTool_Visible)
+                    if (!bStartedWithoutArguments)
                     {
                         LogManager.GetInstance().SaveTraceLog("****Will Copy From Backup Path****.");
                     }
@@ -225,7 +225,7 @@ public sealed class RestoreForm : System.Windows.Forms.Form
                     }
 
                     
-                    if (!bRestoreTool_Visible)
+                    if (!bStartedWithoutArguments)
                     {
                         LogManager.GetInstance().SaveTraceLog("****Copy From Backup Path OK . ****");
                     }
@@ -241,35 +241,35 @@ public sealed class RestoreForm : System.Windows.Forms.Form
         {
 
 
-            if (!bRestoreTool_Visible)
+            if (!bStartedWithoutArguments)
             {
                 LogManager.GetInstance().SaveTraceLog("****Will launch main application. ****");
             }
 
 
-            Process.Start(this.strRestoreQuery);
+            Process.Start(this.strMainApplicationPath);
 
         }
 
     }
 
-    private void Frm_Main_Shown()
+    private void RestoreForm_Load()
     {
 
-        this.strRestoreQuery = Application.StartupPath + "\\" + LinkerUtil.General.ApplicationName + ".exe";
+        this.strMainApplicationPath = Application.StartupPath + "\\" + LinkerUtil.General.ApplicationName + ".exe";
 
-        if (!bRestoreTool_Visible)
+        if (!bStartedWithoutArguments)
         {
             LogManager.GetInstance().SaveTraceLog("strRestoreQuery= ");
         }
         
         
-        if (!File.Exists(this.strRestoreQuery))
+        if (!File.Exists(this.strMainApplicationPath))
         {
-            MessageBox.Show("File not found, Restoring can't continue: " + this.strRestoreQuery,  "Warning",  MessageBoxButtons.OK, MessageBoxIcon.Error);
-            if (!bRestoreTool_Visible)
+            MessageBox.Show("File not found, Restoring can't continue: " + this.strMainApplicationPath,  "Warning",  MessageBoxButtons.OK, MessageBoxIcon.Error);
+            if (!bStartedWithoutArguments)
             {
-                LogManager.GetInstance().SaveTraceLog("strRestoreQuery file not exist, strRestoreQuery= " + this.strRestoreQuery); 
+                LogManager.GetInstance().SaveTraceLog("strRestoreQuery file not exist, strRestoreQuery= " + this.strMainApplicationPath); 
             }
             
             this.Close();
@@ -277,12 +277,12 @@ public sealed class RestoreForm : System.Windows.Forms.Form
         }
         
         
-        else if (bRestoreTool_Visible)
+        else if (bStartedWithoutArguments)
         {
             this.Visible = false;
             this.Enabled = false;
             this.WindowState = System.Windows.Forms.FormWindowState.Minimized;
-            this.IApplicationLauncher();
+            this.LaunchApplication();
             Environment.Exit(12);
         }
 
