@@ -44,14 +44,14 @@ namespace LinkerUtil
 		/// <summary>
 		/// Default per-user path under HKEY_CURRENT_USER, used only by the first constructor.
 		/// </summary>
-		private string _link = $"Software\\{General.ApplicationName}\\Ignore\\Dialog\\";
+		private string _defaultRegistryKey = $"Software\\{General.ApplicationName}\\Ignore\\Dialog\\";
 
 		public CustomMessageBox(string boxMessage, string checkMessage, string title, DialogResult defaultResult, MessageBoxButtons buttons, MessageBoxIcon icon, bool showLink)
 		{
 			_boxMessage = boxMessage;
 			_checkMessage = checkMessage;
 			Text = title;
-			_registryKey = _link;
+			_registryKey = _defaultRegistryKey;
 			_registryValue = "Dialog";
 			_defaultResult = defaultResult;
 			_buttons = buttons;
