@@ -226,8 +226,7 @@ namespace LinkerUtil
 			public SourceFolderItem SearchSingleByType(bool isNetworkType)
 			{
 				// Returns null when no item matches.
-				SourceFolderItem lstValues = this.Find(delegate(SourceFolderItem item) { return item.IsNetworkPath == isNetworkType; });
-				return lstValues;
+				return this.Find(delegate(SourceFolderItem item) { return item.IsNetworkPath == isNetworkType; });
 			}
 
 			/// <summary>
@@ -249,8 +248,7 @@ namespace LinkerUtil
 			/// <returns></returns>
 			public SourceFolderItem SearchSingleByPath(string path)
 			{
-				SourceFolderItem lstValues = this.Find(delegate(SourceFolderItem item) { return item.Path.ToLower() == path.ToLower(); });
-				return lstValues;
+				return this.Find(delegate(SourceFolderItem item) { return item.Path.ToLower() == path.ToLower(); });
 			}
 
 			/// <summary>
