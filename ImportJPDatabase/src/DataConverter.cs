@@ -46,7 +46,6 @@ namespace ImportJPDatabase
 
                     SQLiteCommand sqliteCommand = new SQLiteCommand();
                     sqliteCommand.Connection = conn;
-                    int queryResult;
 
                     //save folderpath information in the sqlite database
                     foreach (XmlNode watchedNode in xmlConfig.GetElementsByTagName("SOURCE_FOLDER"))
@@ -58,7 +57,7 @@ namespace ImportJPDatabase
                         // stay, since no transaction is used.
                         sqliteCommand.CommandText = "INSERT INTO WatchedFolders (FolderID, FolderPath, NetworkPath, IsNetworkPath, CheckedState) VALUES(NULL,'" + watchedNode.Attributes["PATH"].Value.Replace("'", "''") + "', '" + watchedNode.Attributes["NETWORKPATH"].Value.Replace("'", "''")
                             + "', '" + watchedNode.Attributes["ISNETWORKPATH"].Value.Replace("'", "''") + "','" + watchedNode.Attributes["CheckedState"].Value.Replace("'", "''") + "')";
-                        queryResult = sqliteCommand.ExecuteNonQuery();
+                        sqliteCommand.ExecuteNonQuery();
                     }
                 }
                 catch (Exception ex)
@@ -268,7 +267,7 @@ namespace ImportJPDatabase
 
                 sqliteCommand.CommandText = "INSERT INTO shortcuts (ShortcutID, Type, Name, TargetPath, FolderPath, IsHighPriority, IsNetworkTarget, Note, Tags, Guid) VALUES(NULL,'" + type + "', '" + sc.Name.Replace("'", "''") + "','" + sc.FileName.Replace("'", "''")
                     + "', '" + qfolderPath.Replace("'", "''") + "','" + sc.IsHighPriority + "', '" + sc.IsNetworkTarget + "', '" + note + "', '', '')";
-                int queryResult = sqliteCommand.ExecuteNonQuery();
+                sqliteCommand.ExecuteNonQuery();
             }
             catch (Exception ex)
             {
@@ -298,7 +297,7 @@ namespace ImportJPDatabase
                 sqliteCommand.Parameters.AddWithValue("@path", path ?? "");
                 sqliteCommand.Parameters.AddWithValue("@expanded", qf.Expanded.ToString());
                 sqliteCommand.Parameters.AddWithValue("@note", qf.Note ?? "");
-                int queryResult = sqliteCommand.ExecuteNonQuery();
+                sqliteCommand.ExecuteNonQuery();
 
                 //invoke real save function of shortcut object for each shortcut child
                 foreach (Shortcut sc in qf.ChildShortcuts)

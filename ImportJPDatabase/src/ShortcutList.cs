@@ -54,14 +54,14 @@ namespace ImportJPDatabase
             // strings.
             myDataTable = new DataTable("Shortcuts");
 
-            DataColumn dataColumn = myDataTable.Columns.Add(FieldNames.Name.ToString());
-            DataColumn dataColumn2 = myDataTable.Columns.Add(FieldNames.FileName.ToString());
-            DataColumn dataColumn3 = myDataTable.Columns.Add(FieldNames.IsHighPriority.ToString(), typeof(Boolean));
-            DataColumn dataColumn4 = myDataTable.Columns.Add(FieldNames.ParentDirectoryName.ToString());
-            DataColumn dataColumn5 = myDataTable.Columns.Add(FieldNames.ExtendedFileType.ToString());
-            DataColumn dataColumn6 = myDataTable.Columns.Add(FieldNames.FormatedTargetFileLastWriteTime.ToString(), typeof(DateTime));
-            DataColumn dataColumn7 = myDataTable.Columns.Add(FieldNames.SmartQObject.ToString(), typeof(Object));
-            DataColumn dataColumn8 = myDataTable.Columns.Add(FieldNames.Note.ToString());
+            myDataTable.Columns.Add(FieldNames.Name.ToString());
+            myDataTable.Columns.Add(FieldNames.FileName.ToString());
+            myDataTable.Columns.Add(FieldNames.IsHighPriority.ToString(), typeof(Boolean));
+            myDataTable.Columns.Add(FieldNames.ParentDirectoryName.ToString());
+            myDataTable.Columns.Add(FieldNames.ExtendedFileType.ToString());
+            myDataTable.Columns.Add(FieldNames.FormatedTargetFileLastWriteTime.ToString(), typeof(DateTime));
+            myDataTable.Columns.Add(FieldNames.SmartQObject.ToString(), typeof(Object));
+            myDataTable.Columns.Add(FieldNames.Note.ToString());
         }
 
         private object syncLock = new object();
