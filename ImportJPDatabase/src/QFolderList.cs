@@ -51,7 +51,7 @@ namespace ImportJPDatabase
 
 				
 				//Compare with null (in case there is no handler).
-				if((object)OnQFolderItemAdded != null && !SmartQDatabase.GetInstance().Loading)
+				if(OnQFolderItemAdded != null && !SmartQDatabase.GetInstance().Loading)
 					OnQFolderItemAdded(item);
 			}
 		}
@@ -64,7 +64,7 @@ namespace ImportJPDatabase
 				// not in the list.
 				base.Remove(item);
 				//Compare with null (in case there is no handler).
-				if((object)OnQFolderItemRemoved != null && !SmartQDatabase.GetInstance().Loading)
+				if(OnQFolderItemRemoved != null && !SmartQDatabase.GetInstance().Loading)
 					OnQFolderItemRemoved(item);			
 			}
 		}
