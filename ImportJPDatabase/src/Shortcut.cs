@@ -163,40 +163,40 @@ namespace ImportJPDatabase {
         /// </summary>
         public static void PopulateDataRow( DataRow myDataRow, Shortcut item ) {
             if ( item.Name != null )
-                myDataRow[ 0 ] = item.Name;
+                myDataRow[ (int)FieldNames.Name ] = item.Name;
             else
-                myDataRow[ 0 ] = string.Empty;
+                myDataRow[ (int)FieldNames.Name ] = string.Empty;
 
             if ( item.FileName != null )
-                myDataRow[ 1 ] = item.FileName;
+                myDataRow[ (int)FieldNames.FileName ] = item.FileName;
             else
-                myDataRow[ 1 ] = string.Empty;
+                myDataRow[ (int)FieldNames.FileName ] = string.Empty;
 
-            myDataRow[ 2 ] = item.IsHighPriority;
+            myDataRow[ (int)FieldNames.IsHighPriority ] = item.IsHighPriority;
 
             // For a file directly under a root there is no parent segment, so the root itself,
             // such as "C:\", is shown.
             if ( !string.IsNullOrEmpty( item.ParentDirectoryName ) ) {
-                myDataRow[ 3 ] = item.ParentDirectoryName;
+                myDataRow[ (int)FieldNames.ParentDirectoryName ] = item.ParentDirectoryName;
             } else {
-                myDataRow[ 3 ] = Path.GetPathRoot( item.FileName );
+                myDataRow[ (int)FieldNames.ParentDirectoryName ] = Path.GetPathRoot( item.FileName );
             }
 
             if ( item.ExtendedFileType != null )
-                myDataRow[ 4 ] = item.ExtendedFileType;
+                myDataRow[ (int)FieldNames.ExtendedFileType ] = item.ExtendedFileType;
             else
-                myDataRow[ 4 ] = string.Empty;
+                myDataRow[ (int)FieldNames.ExtendedFileType ] = string.Empty;
 
             item.GetFormatedTargetFileLastWriteTime();
-            myDataRow[ 5 ] = item.GetFormatedTargetFileLastWriteTime();
+            myDataRow[ (int)FieldNames.FormatedTargetFileLastWriteTime ] = item.GetFormatedTargetFileLastWriteTime();
 
-            myDataRow[ 6 ] = item;
+            myDataRow[ (int)FieldNames.SmartQObject ] = item;
 
             // Note
             if ( item.Note != null )
-                myDataRow[ 7 ] = item.Note;
+                myDataRow[ (int)FieldNames.Note ] = item.Note;
             else
-                myDataRow[ 7 ] = string.Empty;
+                myDataRow[ (int)FieldNames.Note ] = string.Empty;
         }
 
         public Shortcut() {
@@ -300,7 +300,7 @@ namespace ImportJPDatabase {
         public void Rename( string newName ) {
             Name = newName;
             if ( MyDataRow != null ) {
-                MyDataRow[ 0 ] = Name;
+                MyDataRow[ (int)FieldNames.Name ] = Name;
             }
             Change();            
         }
