@@ -553,16 +553,16 @@ namespace ImportJPDatabase
 		/// </summary>
 		public void SetEventHandlers()
 		{
-			shortcuts.OnShortcutItemAdded += new ShortcutListItemAddedEventHandler(QBoxShortcuts_OnShortcutItemAdded);
-			shortcuts.OnShortcutItemRemoved = new ShortcutListItemRemovedEventHandler(QBoxShortcuts_OnShortcutItemRemoved);
+			shortcuts.OnShortcutItemAdded += new ShortcutListItemAddedEventHandler(XBoxShortcuts_OnShortcutItemAdded);
+			shortcuts.OnShortcutItemRemoved = new ShortcutListItemRemovedEventHandler(XBoxShortcuts_OnShortcutItemRemoved);
 		}
 		
-		public void QBoxShortcuts_OnShortcutItemAdded(Shortcut item)
+		public void XBoxShortcuts_OnShortcutItemAdded(Shortcut item)
 		{
 			SmartQDatabase.GetInstance().WriteToDisk();
 		}
 
-		public void QBoxShortcuts_OnShortcutItemRemoved(Shortcut item)
+		public void XBoxShortcuts_OnShortcutItemRemoved(Shortcut item)
 		{
 			SmartQDatabase.GetInstance().WriteToDisk();
 		}
