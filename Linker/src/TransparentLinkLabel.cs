@@ -10,16 +10,16 @@ sealed class TransparentLinkLabel : System.Windows.Forms.LinkLabel
     /// 0 makes the control transparent and skips background painting; 1 paints the background
     /// normally.
     /// </summary>
-    int borderWidth = 0;
+    int backgroundMode = 0;
 
     public int GetBackgroundMode()
     {
-        return borderWidth;
+        return backgroundMode;
     }
 
     public void SetBackgroundMode(int value)
     {
-        borderWidth = value;
+        backgroundMode = value;
         if (IsHandleCreated)
             RecreateHandle();
     }
@@ -31,7 +31,7 @@ sealed class TransparentLinkLabel : System.Windows.Forms.LinkLabel
         get
         {
             CreateParams cParams = base.CreateParams;
-            if (borderWidth == 0)
+            if (backgroundMode == 0)
                 cParams.ExStyle |= 0x20;//Set the WS_EX_TRANSPARENT windows style     
             return cParams;
         }
@@ -40,7 +40,7 @@ sealed class TransparentLinkLabel : System.Windows.Forms.LinkLabel
     //OnPaintBackground
     protected override void OnPaintBackground(PaintEventArgs e)
     {
-        if(borderWidth == 1)    
+        if(backgroundMode == 1)    
             base.OnPaintBackground(e);
     }
 }
