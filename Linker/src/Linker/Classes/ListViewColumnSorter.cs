@@ -103,15 +103,15 @@ namespace Linker.Classes
             {
                 compareResult =
                     this.myDateComparer.Compare(
-                        (object)DateTime.Parse(listviewX.SubItems[ColumnToSort].Text),
-                        (object)DateTime.Parse(listviewY.SubItems[ColumnToSort].Text));
+                        DateTime.Parse(listviewX.SubItems[ColumnToSort].Text),
+                        DateTime.Parse(listviewY.SubItems[ColumnToSort].Text));
             }
             else
             {
                 compareResult =
                     this.ObjectCompare.Compare(
-                        (object)listviewX.SubItems[ColumnToSort].Text,
-                        (object)listviewY.SubItems[ColumnToSort].Text); 
+                        listviewX.SubItems[ColumnToSort].Text,
+                        listviewY.SubItems[ColumnToSort].Text); 
             }
 
             // Calculate correct return value based on object comparison
