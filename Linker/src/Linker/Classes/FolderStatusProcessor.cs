@@ -115,7 +115,7 @@ namespace Linker.Classes
                     // A new Watcher is created for each folder and the field is overwritten. After
                     // the loop, the field holds only the last folder's watcher.
                     m_InstanceFolderWatcher = new Watcher();
-                    m_InstanceFolderWatcher.OnInitDone += (Watcher.DelegateOnInitDone)(() => PutStatus ("..."));
+                    m_InstanceFolderWatcher.OnInitDone += () => PutStatus ("...");
                     m_InstanceFolderWatcher.OnSharedFolderError += new Watcher.DelegateOnError(InstanceFolderWatcher_OnSharedFolderError);
                     m_InstanceFolderWatcher.OnLog += new Watcher.DelegateOnLog(PutStatus);
                     m_InstanceFolderWatcher.OnNewFileFound +=
@@ -125,19 +125,19 @@ namespace Linker.Classes
                     // forward in Compare mode. Under other actions the scan still runs, but these
                     // handlers do nothing.
                     m_InstanceFolderWatcher.OnNewFolderFound +=
-                        (Watcher.DelegateOnNewFolderFound) ((DirectoryInfo fi) =>
+                        (DirectoryInfo fi) =>
                     {
                         if (m_Action == FolderStatusAction.Compare)
                         {
                             PutStatus(string.Format("New folder found... {0}", fi.FullName));
                         }
-                    });
+                    };
 
                     m_InstanceFolderWatcher.OnFileRenamed +=
                         new Watcher.DelegateOnFileRenamed(InstanceFolderWatcher_OnFileRenamed);
 
                     m_InstanceFolderWatcher.OnFileDeleted +=
-                        (Watcher.DelegateOnItemDeleted) ((string filePath) =>
+                        (string filePath) =>
                     {
                         if (m_Action == FolderStatusAction.Compare)
                         {
@@ -155,16 +155,16 @@ namespace Linker.Classes
 
                             m_sender.Monitor.OnDeleted(this, e);
                         }
-                    });
+                    };
 
                     m_InstanceFolderWatcher.OnFolderDeleted +=
-                        (Watcher.DelegateOnItemDeleted) ((string deletedFolderPath) =>
+                        (string deletedFolderPath) =>
                     {
                         if (m_Action == FolderStatusAction.Compare)
                         {
                             PutStatus("Folder deleted... " + deletedFolderPath);
                         }
-                    });
+                    };
 
                     m_InstanceFolderWatcher.OnFileMoved +=
                         new Watcher.DelegateOnFileMoved(InstanceFolderWatcher_OnFileMoved);
@@ -176,10 +176,10 @@ namespace Linker.Classes
                         new Watcher.DelegateOnLocalTimeIncreased(InstanceFolderWatcher_OnLocalTimeIncreased);
 
                     m_InstanceFolderWatcher.OnIngnoreListMatch +=
-                        (Watcher.DelegateOnIgnoreListMatch) ((FileInfo fi) =>
+                        (FileInfo fi) =>
                     {
                         PutStatus(string.Format("Ignore list match..., {0}", fi.Name));
-                    });
+                    };
 
                     m_InstanceFolderWatcher.OnError +=
                         new Watcher.DelegateOnError(InstanceFolderWatcher_OnError);
