@@ -124,9 +124,8 @@ internal sealed class SmartQStorage
                 return;
             }
 
-            string searchValue_tags = searchValue;
             char[] delimiters = new char[] { ',' };
-            string[] parts = searchValue_tags.Split(delimiters);
+            string[] parts = searchValue.Split(delimiters);
             foreach (string tmpSearchTag in parts)
             {
                 sqlInsertCmd.CommandText = Constants.BEGIN_TRANSACTION;
@@ -234,9 +233,8 @@ internal sealed class SmartQStorage
             string searchValue = collection[enum_searchIndex];
             if (!string.IsNullOrEmpty(searchValue))
             {
-                string searchValue_tags = searchValue;
                 char[] delimiters = new char[] { ',' };
-                string[] parts = searchValue_tags.Split(delimiters);
+                string[] parts = searchValue.Split(delimiters);
 
                 ArrayList arrPaths = new ArrayList();
                 arrPaths.AddRange(parts);

@@ -61,8 +61,7 @@ namespace Linker.Classes
                 // 260 is MAX_PATH, the buffer size SHGetFolderPath expects.
                 StringBuilder builder = new StringBuilder(260);
                 SHGetFolderPath(IntPtr.Zero, csidl, IntPtr.Zero, 0, builder);
-                string value = builder.ToString();
-                pathName = value;
+                pathName = builder.ToString();
             }
 
             return pathName;

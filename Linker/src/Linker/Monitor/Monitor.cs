@@ -937,10 +937,9 @@ namespace Linker.Monitor
 
 		public void ProcessOnFileRenamed(object sender, System.IO.RenamedEventArgs e)
 		{
-            object sync = this._sync;
 			try
 			{
-				lock (sync)
+				lock (this._sync)
 				{
                     //when a folder is renamed , change its subfolder path in source folders        
                     RenameSourceFolder(e.OldFullPath, e.FullPath);
@@ -1050,7 +1049,7 @@ namespace Linker.Monitor
 						//Add Log Event
 						LogManager.GetInstance().SaveLogEvent(LogEvent.EventLogType.RENAME, e.Name, dtStart, dtCompleted);
 					}				
-				} // lock(sync)
+				} // lock(_sync)
 			}
 			catch (Exception ex)
 			{

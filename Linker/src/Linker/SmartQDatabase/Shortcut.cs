@@ -478,9 +478,7 @@ namespace Linker.SmartQDatabase
 
         public static void PopulateDataRow(DataRow myDataRow, Shortcut item)
         {
-            Shortcut shortcut = item;
-
-            if (shortcut == null)
+            if (item == null)
                 return;
 
             if (item.Name != null)
