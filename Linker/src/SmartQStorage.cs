@@ -116,8 +116,8 @@ internal sealed class SmartQStorage
         sqlInsertCmd.Connection = conn;
         try
         {
-            string enum_searchIndex = currentSearchIndex + "_SearchConfig";
-            string searchValue = collection[enum_searchIndex];
+            string collectionKey = currentSearchIndex + "_SearchConfig";
+            string searchValue = collection[collectionKey];
 
             if (string.IsNullOrEmpty(searchValue))
             {
@@ -126,14 +126,14 @@ internal sealed class SmartQStorage
 
             char[] delimiters = new char[] { ',' };
             string[] parts = searchValue.Split(delimiters);
-            foreach (string tmpSearchTag in parts)
+            foreach (string shortcutId in parts)
             {
                 sqlInsertCmd.CommandText = Constants.BEGIN_TRANSACTION;
                 sqlInsertCmd.ExecuteNonQuery();
 
                 //Get the saved copy of the deleted shortcut, by its ID
                 sqlInsertCmd.CommandText = "SELECT * FROM [" + StringTable.av(59406094) + "] WHERE SID = @tag";
-                sqlInsertCmd.Parameters.AddWithValue("@tag", tmpSearchTag);
+                sqlInsertCmd.Parameters.AddWithValue("@tag", shortcutId);
                 sqlReader = sqlInsertCmd.ExecuteReader();
                 if (sqlReader.HasRows)
                 {
@@ -185,7 +185,7 @@ internal sealed class SmartQStorage
                 sqlReader.Close();
                 sqlInsertCmd.Parameters.Clear();
 
-                sqlInsertCmd.CommandText = StringTable.av(59401874) + tmpSearchTag.Replace("'", "''") + "'";
+                sqlInsertCmd.CommandText = StringTable.av(59401874) + shortcutId.Replace("'", "''") + "'";
                 sqlInsertCmd.ExecuteNonQuery();
 
                 sqlInsertCmd.CommandText = Constants.END_TRANSACTION;
@@ -194,7 +194,7 @@ internal sealed class SmartQStorage
 
             // The key is removed only when every part succeeded, so after an error the same key
             // can be tried again.
-            collection.Remove(enum_searchIndex);
+            collection.Remove(collectionKey);
         }
         catch (Exception ex)
         {
@@ -229,36 +229,36 @@ internal sealed class SmartQStorage
 
         try
         {
-            string enum_searchIndex = currentSearchIndex + "_QFolder";
-            string searchValue = collection[enum_searchIndex];
+            string collectionKey = currentSearchIndex + "_QFolder";
+            string searchValue = collection[collectionKey];
             if (!string.IsNullOrEmpty(searchValue))
             {
                 char[] delimiters = new char[] { ',' };
                 string[] parts = searchValue.Split(delimiters);
 
-                ArrayList arrPaths = new ArrayList();
-                arrPaths.AddRange(parts);
-                arrPaths.Sort();
+                ArrayList folderIds = new ArrayList();
+                folderIds.AddRange(parts);
+                folderIds.Sort();
 
-                foreach (string tmpSearchTag in arrPaths)
+                foreach (string folderId in folderIds)
                 {
-                    QFolder tmpParentFolder = null;
+                    QFolder restoredFolder = null;
 
                     sqlInsertCmd.CommandText = Constants.BEGIN_TRANSACTION;
                     sqlInsertCmd.ExecuteNonQuery();
 
                     sqlInsertCmd.CommandText = "SELECT * FROM [" + StringTable.av(59405853) + "] WHERE FID=@folderPath";
-                    sqlInsertCmd.Parameters.AddWithValue("@folderPath", tmpSearchTag);
+                    sqlInsertCmd.Parameters.AddWithValue("@folderPath", folderId);
                     sqlReader = sqlInsertCmd.ExecuteReader();
                     if (sqlReader.HasRows)
                     {
                         while (sqlReader.Read())
                         {
-                            tmpParentFolder = null;
+                            restoredFolder = null;
                             // Read the Database Fields
                             bool isHighPriority = bool.Parse(sqlReader[3].ToString());
                             bool expanded = bool.Parse(sqlReader[4].ToString());
-                            tmpParentFolder = new QFolder(sqlReader[0].ToString(),
+                            restoredFolder = new QFolder(sqlReader[0].ToString(),
                                                                 sqlReader[1].ToString(),
                                                                 sqlReader[2].ToString(),
                                                                 isHighPriority,
@@ -267,21 +267,21 @@ internal sealed class SmartQStorage
                                                                 sqlReader[6].ToString(),
                                                                 sqlReader[7].ToString());
 
-                            if (tmpParentFolder != null)
+                            if (restoredFolder != null)
                             {
                                 // Parent path is everything before the last '/', e.g.
                                 // "Root/Docs/Old" gives "Root/Docs"; a path without '/' throws and
                                 // ends the restore.
-                                string folderPath = tmpParentFolder.FolderPath.Substring(0, tmpParentFolder.FolderPath.LastIndexOf('/'));
+                                string folderPath = restoredFolder.FolderPath.Substring(0, restoredFolder.FolderPath.LastIndexOf('/'));
                                 TreeNode tmpParentFolderNode = SmartQDatabase.GetInstance().QBoxItems.MyTreeView.AccessQFolderNodeList(folderPath, SmartQDatabase.GetInstance().QBoxItems.MyTreeView.Nodes);
 
                                 if (tmpParentFolderNode != null)
                                 {
                                     QFolder qBoxFolder = tmpParentFolderNode.Tag as QFolder;
-                                    tmpParentFolder.ParentQFolder = qBoxFolder;
+                                    restoredFolder.ParentQFolder = qBoxFolder;
                                     // The tree node is created from the name only, so the restored
                                     // folder's ID, note and flags are not passed on here.
-                                    SmartQDatabase.GetInstance().QBoxItems.MyTreeView.CreateNewFolder(tmpParentFolder.Name, qBoxFolder);
+                                    SmartQDatabase.GetInstance().QBoxItems.MyTreeView.CreateNewFolder(restoredFolder.Name, qBoxFolder);
                                 }
                             }
                         }
@@ -290,14 +290,14 @@ internal sealed class SmartQStorage
                     sqlReader.Close();
                     sqlInsertCmd.Parameters.Clear();
 
-                    sqlInsertCmd.CommandText = StringTable.av(59401747) + tmpSearchTag.Replace("'", "''") + "'";
+                    sqlInsertCmd.CommandText = StringTable.av(59401747) + folderId.Replace("'", "''") + "'";
                     sqlInsertCmd.ExecuteNonQuery();
 
                     sqlInsertCmd.CommandText = Constants.END_TRANSACTION;
                     sqlInsertCmd.ExecuteNonQuery();
                 }
 
-                collection.Remove(enum_searchIndex);
+                collection.Remove(collectionKey);
             }
         }
         catch (Exception ex)
@@ -1672,7 +1672,7 @@ internal sealed class SmartQStorage
         cmd.Connection = conn;
         try
         {
-            bool isFirst = false;
+            bool qboxRowFound = false;
             // Returns rows whose Type contains tableName anywhere; the table is migrated only when
             // one of them is exactly QBOX, ignoring case.
             cmd.CommandText = "SELECT * FROM [ShortcutTable] WHERE Type like '%" + tableName + "%'";
@@ -1683,14 +1683,14 @@ internal sealed class SmartQStorage
                 {
                     if (dataReader["Type"].ToString() != null && dataReader["Type"].ToString().ToLower() == Constants.QBOX.ToLower())
                     {
-                        isFirst = true;
+                        qboxRowFound = true;
                         break;
                     }
                 }
             }
             dataReader.Close();
 
-            if (isFirst)
+            if (qboxRowFound)
             {
                 cmd.CommandText = Constants.BEGIN_TRANSACTION;
                 cmd.ExecuteNonQuery();
@@ -1889,7 +1889,7 @@ internal sealed class SmartQStorage
             // Reset on every load; LoadFolderTree reads and trims this list as it recurses.
             parentPaths = new List<string>();
 
-            ArrayList arrFolderIDs = null;
+            ArrayList orphanShortcutIds = null;
             cmd.CommandText = "SELECT * FROM QBoxFolderTable";
             sqlReader = cmd.ExecuteReader();
             if (sqlReader.HasRows)
@@ -1906,7 +1906,7 @@ internal sealed class SmartQStorage
             sqlReader = cmd.ExecuteReader();
             if (sqlReader.HasRows)
             {
-                arrFolderIDs = new ArrayList();
+                orphanShortcutIds = new ArrayList();
 
                 while (sqlReader.Read())
                 {
@@ -1915,7 +1915,7 @@ internal sealed class SmartQStorage
                     // undoes doubled quotes that may have been stored escaped.
                     if (!parentPaths.Contains(sqlReader[4].ToString().Replace("''", "'")))
                     {
-                        arrFolderIDs.Add(sqlReader[0]);
+                        orphanShortcutIds.Add(sqlReader[0]);
                     }
                 }
             }
@@ -1923,11 +1923,11 @@ internal sealed class SmartQStorage
 
             Application.DoEvents();
 
-            if (arrFolderIDs != null && arrFolderIDs.Count > 0)
+            if (orphanShortcutIds != null && orphanShortcutIds.Count > 0)
             {
                 // Casting each SID to long throws InvalidCastException if the column holds text,
                 // and the catch then ends the whole load.
-                foreach (long id in arrFolderIDs)
+                foreach (long id in orphanShortcutIds)
                 {
                     cmd.CommandText = "DELETE FROM [ShortcutTable] WHERE SID = '" + id + "'";
                     cmd.ExecuteNonQuery();
@@ -2018,14 +2018,14 @@ internal sealed class SmartQStorage
             {
                 while (sqlReader.Read())
                 {
-                    bool trueOrFalse = bool.Parse(sqlReader[5].ToString());
+                    bool isHighPriority = bool.Parse(sqlReader[5].ToString());
                     var isNetworkTarget = bool.Parse(sqlReader[6].ToString());
                     Shortcut shortcut = new Shortcut(sqlReader[0].ToString(),
                                                         ParseShortcutType(sqlReader[1].ToString()),
                                                         sqlReader[2].ToString(),
                                                         sqlReader[3].ToString(),
                                                         sqlReader[4].ToString().Replace("''", "'"),
-                                                        trueOrFalse,
+                                                        isHighPriority,
                                                         isNetworkTarget,
                                                         sqlReader[7].ToString(),
                                                         sqlReader[8].ToString(),
@@ -2049,8 +2049,8 @@ internal sealed class SmartQStorage
                 {
                     // Throws if a stored path has no '/', because LastIndexOf returns -1 and
                     // Substring rejects a negative length.
-                    string tmpStr2 = parentPaths[index].Substring(0, parentPaths[index].LastIndexOf('/'));
-                    if (!parentPaths.Contains(tmpStr2))
+                    string parentPath = parentPaths[index].Substring(0, parentPaths[index].LastIndexOf('/'));
+                    if (!parentPaths.Contains(parentPath))
                     {
                         cmd.CommandText = "DELETE FROM [QBoxFolderTable] WHERE [FolderPath] LIKE '" + parentPaths[index].Replace("'", "''") + "'";
                         cmd.ExecuteNonQuery();
@@ -2069,8 +2069,8 @@ internal sealed class SmartQStorage
                         // "Root/Docs" give "Docs"; only a single remaining segment is a direct
                         // child and is loaded, while deeper paths are reached by the recursive
                         // call.
-                        string tmpStr1 = childPath.Substring(strParentPath.Length + 1);
-                        string[] parts = tmpStr1.Split(new char[] { '/' });
+                        string relativePath = childPath.Substring(strParentPath.Length + 1);
+                        string[] parts = relativePath.Split(new char[] { '/' });
                         if (parts.Length == 1)
                         {
                             LoadFolderTree(qFolder, childPath);
