@@ -133,7 +133,7 @@ namespace Linker.Monitor
 							if (currentNetworkFolderUNC != oSourceFolder.NetworkPath)
 							{
 								//the network drive is mapped to be the same letter but connected to another server:
-								bool raisedNetworkWarning = false;
+								bool remapped = false;
 								foreach (DriveInfo drive in DriveInfo.GetDrives())
 								{
 									if (drive.DriveType == DriveType.Network)
@@ -143,7 +143,7 @@ namespace Linker.Monitor
 										if (curdriveUNC == driveUNC)
 										{
 											//map the network path to this drive of the same letter
-											raisedNetworkWarning = true;
+											remapped = true;
 											// Substring(3) drops a drive root such as "X:\" and
 											// keeps the rest, so "Z:\docs\a" becomes curDriveRoot
 											// + "docs\a". It assumes the stored path starts with a
@@ -158,7 +158,7 @@ namespace Linker.Monitor
 								// If no drive matched, the loop moves on before AddWatcher is
 								// reached, so this folder gets no watcher for the rest of the
 								// session.
-								if (!raisedNetworkWarning)
+								if (!remapped)
 									continue;//no network drive could be remapped, so this folder is not watched.
 							}
 						}						
@@ -180,7 +180,7 @@ namespace Linker.Monitor
 						else
 						{
 							//is a network drive which has a renamed drive letter:
-							bool raisedNetworkWarning = false;
+							bool remapped = false;
 							foreach (DriveInfo drive in DriveInfo.GetDrives())
 							{
 								if (drive.DriveType == DriveType.Network)
@@ -197,7 +197,7 @@ namespace Linker.Monitor
 										//letter to remap it on the updated drive:
 
 										//map the network path to this drive
-										raisedNetworkWarning = true;
+										remapped = true;
 										// This uses the same three-character drive-root assumption
 										// as the remap above: only the drive letter changes and
 										// the relative part is kept.
