@@ -682,16 +682,16 @@ namespace Linker.SmartQDatabase
                         // list, which would shift later indexes under a forward loop.
                         for (int i = _instance._inbox.Shortcuts.Count - 1; i >= 0; i--)
                         {
-                            Shortcut inboxItems = _instance.InboxItems.Shortcuts[i];
-                            inboxItems.Remove(false, false);
+                            Shortcut inboxItem = _instance.InboxItems.Shortcuts[i];
+                            inboxItem.Remove(false, false);
                         }
                     }
                     if (_instance._xbox != null && _instance._xbox.Shortcuts != null)
                     {
                         for (int i = _instance._xbox.Shortcuts.Count - 1; i >= 0; i--)
                         {
-                            Shortcut XBoxItems = _instance._xbox.Shortcuts[i];
-                            XBoxItems.Remove(false, false);
+                            Shortcut xboxItem = _instance._xbox.Shortcuts[i];
+                            xboxItem.Remove(false, false);
                         }
                     }
                     if (_instance._tags != null)
