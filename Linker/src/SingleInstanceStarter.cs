@@ -60,8 +60,7 @@ static class SingleInstanceStarter
                         Environment.Exit(6);
                     else
                     {
-                        FrmTrayBar frm = new FrmTrayBar();
-                        MainForm = frm;
+                        MainForm = new FrmTrayBar();
                         Application.Run(MainForm);
                     }
                 }
