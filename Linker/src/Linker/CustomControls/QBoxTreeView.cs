@@ -179,7 +179,7 @@ namespace Linker.CustomControls
 
 		#endregion
 
-		private SmartQDatabase.SmartQDatabase QC
+		private SmartQDatabase.SmartQDatabase Database
 		{
 			get
 			{
@@ -524,7 +524,7 @@ namespace Linker.CustomControls
 			if (e.Button == MouseButtons.Right)
 			{
 				// The ignore box node gets no context menu.
-				if (hTest.Node != QC.XBoxItems.MyTreeNode)
+				if (hTest.Node != Database.XBoxItems.MyTreeNode)
 				{
 					MyContextMenu.Show(Control.MousePosition.X, Control.MousePosition.Y);
 				}
@@ -757,7 +757,7 @@ namespace Linker.CustomControls
 				if (LinkerUtil.General.IsLicenseValid && target != null && MyListView.GetDataSourceType () != DataSourceType.SBox)
 				{
 					List<string> tags = new List<string>();
-					foreach (ListViewItem tagItem in QC.InboxItems.MyGridView.MainForm.lvTagList.SelectedItems)
+					foreach (ListViewItem tagItem in Database.InboxItems.MyGridView.MainForm.lvTagList.SelectedItems)
 					{
 						tags.Add(tagItem.Text);
 					}
@@ -795,7 +795,7 @@ namespace Linker.CustomControls
 					{
 						// Only tagged targets use the tags selected in the tag list. If none are
 						// selected, SwitchTagIsEmpty is given the shortcut.
-						newSc.Tags = QC.GetTagStringFromTagList(tags);
+						newSc.Tags = Database.GetTagStringFromTagList(tags);
 						if (String.IsNullOrEmpty(newSc.Tags))
 						{
 							MyListView.SwitchTagIsEmpty(newSc);
@@ -928,13 +928,13 @@ namespace Linker.CustomControls
 				{
 					// An item dragged from the inbox grid is moved out of the inbox. Any other
 					// path becomes a new shortcut, but only with a valid license.
-					Shortcut scInInbox = QC.InboxItems.Shortcuts.FindByFileName(path);
+					Shortcut scInInbox = Database.InboxItems.Shortcuts.FindByFileName(path);
 					if (SmartQDatabase.SmartQDatabase.GetInstance().InboxItems.MyGridView.Dragging && scInInbox != null)
 					{
-						QC.InboxItems.Shortcuts.Remove(scInInbox);
+						Database.InboxItems.Shortcuts.Remove(scInInbox);
 						scInInbox.ShortcutType = ShortcutType.Qbox;
 						// is there a shortcut with the same target path?
-						Shortcut alreadyInUntaggedItems = QC.UntaggedItems.Shortcuts.FindByFileName(path);
+						Shortcut alreadyInUntaggedItems = Database.UntaggedItems.Shortcuts.FindByFileName(path);
 						if (alreadyInUntaggedItems != null)
 						{
 							scInInbox.Remove(false, true);
@@ -942,14 +942,14 @@ namespace Linker.CustomControls
 							// are not processed. The finally block still clears the drag flags.
 							return;
 						}
-						QC.UpdateInDatabase(scInInbox, ShortcutType.Tag, UpdateActions.ScUpdateTags);
+						Database.UpdateInDatabase(scInInbox, ShortcutType.Tag, UpdateActions.ScUpdateTags);
 						SmartQDatabase.SmartQDatabase.GetInstance().UntaggedItems.Shortcuts.Add(scInInbox, false, scInInbox.ShortcutType, false, UpdateActions.None);
 						SmartQDatabase.SmartQDatabase.GetInstance().FolderlessItems.Shortcuts.Add(scInInbox, false, scInInbox.ShortcutType, false, UpdateActions.None);
 					}
 					else
 					{
 						// is there a shortcut with the same target path?
-						Shortcut alreadyInUntaggedItems = QC.UntaggedItems.Shortcuts.FindByFileName(path);
+						Shortcut alreadyInUntaggedItems = Database.UntaggedItems.Shortcuts.FindByFileName(path);
 						// A path already among untagged items ends the whole drop.
 						if (alreadyInUntaggedItems != null)
 							return;
@@ -983,13 +983,13 @@ namespace Linker.CustomControls
 			{
 				foreach (string path in sourceItems)
 				{
-					Shortcut scInInbox = QC.InboxItems.Shortcuts.FindByFileName(path);
+					Shortcut scInInbox = Database.InboxItems.Shortcuts.FindByFileName(path);
 					if (SmartQDatabase.SmartQDatabase.GetInstance().InboxItems.MyGridView.Dragging && scInInbox != null)
 					{
-						QC.InboxItems.Shortcuts.Remove(scInInbox);
+						Database.InboxItems.Shortcuts.Remove(scInInbox);
 						scInInbox.ShortcutType = ShortcutType.Qbox;
 						// is there a shortcut with the same target path?
-						Shortcut alreadyInFirsterItems = QC.FolderlessItems.Shortcuts.FindByFileName(path);
+						Shortcut alreadyInFirsterItems = Database.FolderlessItems.Shortcuts.FindByFileName(path);
 						// Same rule as for untagged items: the first duplicate ends the drop for
 						// all later paths.
 						if (alreadyInFirsterItems != null)
@@ -997,14 +997,14 @@ namespace Linker.CustomControls
 							scInInbox.Remove(false, true);
 							return;
 						}
-						QC.UpdateInDatabase(scInInbox, ShortcutType.Qbox, UpdateActions.MoveFromInboxToQbox);
+						Database.UpdateInDatabase(scInInbox, ShortcutType.Qbox, UpdateActions.MoveFromInboxToQbox);
 						SmartQDatabase.SmartQDatabase.GetInstance().UntaggedItems.Shortcuts.Add(scInInbox, false, scInInbox.ShortcutType, false, UpdateActions.None);
 						SmartQDatabase.SmartQDatabase.GetInstance().FolderlessItems.Shortcuts.Add(scInInbox, false, scInInbox.ShortcutType, false, UpdateActions.None);
 					}
 					else
 					{
 						// is there a shortcut with the same target path?
-						Shortcut alreadyInFirsterItems = QC.FolderlessItems.Shortcuts.FindByFileName(path);
+						Shortcut alreadyInFirsterItems = Database.FolderlessItems.Shortcuts.FindByFileName(path);
 						if (alreadyInFirsterItems != null)
 							return;
 						if (LinkerUtil.General.IsLicenseValid)
@@ -1039,16 +1039,16 @@ namespace Linker.CustomControls
 			{
 				foreach (string path in sourceItems)
 				{
-					Shortcut scInInbox = QC.InboxItems.Shortcuts.FindByFileName(path);
+					Shortcut scInInbox = Database.InboxItems.Shortcuts.FindByFileName(path);
 					if (SmartQDatabase.SmartQDatabase.GetInstance().InboxItems.MyGridView.Dragging && scInInbox != null)
 					{
-						QC.InboxItems.Shortcuts.Remove(scInInbox);
+						Database.InboxItems.Shortcuts.Remove(scInInbox);
 						// Works on a copy of the inbox shortcut with the chosen tags. The inbox
 						// entry is removed from the database only when its tags are merged into an
 						// existing copy.
 						sc = new Shortcut(scInInbox);
 						sc.ShortcutType = ShortcutType.Qbox;
-						sc.Tags = QC.GetTagStringFromTagList(selectedTags);
+						sc.Tags = Database.GetTagStringFromTagList(selectedTags);
 						if (String.IsNullOrEmpty(sc.Tags))
 						{
 							MyListView.SwitchTagIsEmpty(sc);
@@ -1058,19 +1058,19 @@ namespace Linker.CustomControls
 							bool newlyShortcutInsertedToQBoxDB = false;
 							// Tagged and folderless collections are reloaded first, so the lookups
 							// below see what is stored in the database.
-							QC.RefreshTaggedItems();
+							Database.RefreshTaggedItems();
 
-							Shortcut taggedItem = QC.TaggedItems.Shortcuts.FindByFileName(path);
-							List<Shortcut> qbscList = QC.QBoxItems.Root.FindAllShortcutByFileName(path, true);
-							QC.LoadFolderlessItems();
-							Shortcut folderlessItem = QC.FolderlessItems.Shortcuts.FindByFileName(path);
+							Shortcut taggedItem = Database.TaggedItems.Shortcuts.FindByFileName(path);
+							List<Shortcut> qbscList = Database.QBoxItems.Root.FindAllShortcutByFileName(path, true);
+							Database.LoadFolderlessItems();
+							Shortcut folderlessItem = Database.FolderlessItems.Shortcuts.FindByFileName(path);
 							if (taggedItem != null)
 							{
 								if (taggedItem.Tags != sc.Tags)
 								{
-									taggedItem = QC.MergeShortcutTags(sc, taggedItem);
-									QC.UpdateInDatabase(taggedItem, taggedItem.ShortcutType, UpdateActions.ScUpdateTags);
-									QC.RemoveFromDatabase(scInInbox);
+									taggedItem = Database.MergeShortcutTags(sc, taggedItem);
+									Database.UpdateInDatabase(taggedItem, taggedItem.ShortcutType, UpdateActions.ScUpdateTags);
+									Database.RemoveFromDatabase(scInInbox);
 								}
 								newlyShortcutInsertedToQBoxDB = true;
 							}
@@ -1078,9 +1078,9 @@ namespace Linker.CustomControls
 							{
 								if (folderlessItem.Tags != sc.Tags)
 								{
-									folderlessItem = QC.MergeShortcutTags(sc, folderlessItem);
-									QC.UpdateInDatabase(folderlessItem, folderlessItem.ShortcutType, UpdateActions.ScUpdateTags);
-									QC.RemoveFromDatabase(scInInbox);
+									folderlessItem = Database.MergeShortcutTags(sc, folderlessItem);
+									Database.UpdateInDatabase(folderlessItem, folderlessItem.ShortcutType, UpdateActions.ScUpdateTags);
+									Database.RemoveFromDatabase(scInInbox);
 								}
 								newlyShortcutInsertedToQBoxDB = true;
 							}
@@ -1090,11 +1090,11 @@ namespace Linker.CustomControls
 								{
 									foreach (Shortcut qbsc in qbscList)
 									{
-										sc = QC.MergeShortcutTags(sc, qbsc);
+										sc = Database.MergeShortcutTags(sc, qbsc);
 										qbsc.Tags = sc.Tags;
-										QC.UpdateInDatabase(sc, sc.ShortcutType, UpdateActions.ScUpdateTags);
+										Database.UpdateInDatabase(sc, sc.ShortcutType, UpdateActions.ScUpdateTags);
 									}
-									QC.RemoveFromDatabase(scInInbox);
+									Database.RemoveFromDatabase(scInInbox);
 									newlyShortcutInsertedToQBoxDB = true;
 								}
 							}
@@ -1103,16 +1103,16 @@ namespace Linker.CustomControls
 							// folderless or folder copy of it exists yet.
 							if (!newlyShortcutInsertedToQBoxDB)
 							{
-								QC.UpdateInDatabase(sc, ShortcutType.Tag, UpdateActions.ScUpdateTags);
+								Database.UpdateInDatabase(sc, ShortcutType.Tag, UpdateActions.ScUpdateTags);
 								SmartQDatabase.SmartQDatabase.GetInstance().TaggedItems.Shortcuts.Add(sc, false, ShortcutType.Qbox, false, UpdateActions.None);
 							}
 						}
 						else
 						{
-							Shortcut alreadyInUntaggedItems = QC.UntaggedItems.Shortcuts.FindByFileName(path);
+							Shortcut alreadyInUntaggedItems = Database.UntaggedItems.Shortcuts.FindByFileName(path);
 							if (alreadyInUntaggedItems == null)
 							{
-								QC.UpdateInDatabase(sc, ShortcutType.Tag, UpdateActions.ScUpdateTags);
+								Database.UpdateInDatabase(sc, ShortcutType.Tag, UpdateActions.ScUpdateTags);
 								SmartQDatabase.SmartQDatabase.GetInstance().UntaggedItems.Shortcuts.Add(sc, false, ShortcutType.Qbox, false, UpdateActions.None);
 							}
 						}
@@ -1124,7 +1124,7 @@ namespace Linker.CustomControls
 						if (LinkerUtil.General.IsLicenseValid)
 						{
 							Shortcut newSc = new Shortcut(path, ShortcutType.Qbox);
-							newSc.Tags = QC.GetTagStringFromTagList(selectedTags);
+							newSc.Tags = Database.GetTagStringFromTagList(selectedTags);
 							if (String.IsNullOrEmpty(newSc.Tags))
 							{
 								MyListView.SwitchTagIsEmpty(newSc);
@@ -1188,16 +1188,16 @@ namespace Linker.CustomControls
 					// moved; then a folderless copy is moved (and the drop ends); then an ignore
 					// box copy is moved; otherwise a new shortcut is created if the license is
 					// valid.
-					Shortcut scInInbox = QC.InboxItems.Shortcuts.FindByFileName(path);
+					Shortcut scInInbox = Database.InboxItems.Shortcuts.FindByFileName(path);
 					if (SmartQDatabase.SmartQDatabase.GetInstance().InboxItems.MyGridView.Dragging && scInInbox != null)
 					{
 						// drag
-						QC.MoveFromInboxToQBox(scInInbox, targetQFolder);
+						Database.MoveFromInboxToQBox(scInInbox, targetQFolder);
 					}
 					else
 					{
 						// is there a shortcut with the same targetQFolder?
-						List<Shortcut> qbScList = QC.QBoxItems.Root.FindAllShortcutByFileName(path, true);
+						List<Shortcut> qbScList = Database.QBoxItems.Root.FindAllShortcutByFileName(path, true);
 						Shortcut qbSc = null;
 						foreach (Shortcut s in qbScList)
 						{
@@ -1217,25 +1217,25 @@ namespace Linker.CustomControls
 							// A copy already in the target stays where it is.
 							if (qbSc.ParentQFolder != targetQFolder)
 							{
-								QC.MoveFromQBoxToQBox(qbSc, targetQFolder, true);
+								Database.MoveFromQBoxToQBox(qbSc, targetQFolder, true);
 							}
 							continue;
 						}
 						else
 						{
-							Shortcut firstersc = QC.FolderlessItems.Shortcuts.FindByFileName(path);
+							Shortcut firstersc = Database.FolderlessItems.Shortcuts.FindByFileName(path);
 							if (firstersc != null)
 							{
-								QC.MoveFromQBoxToQBox(firstersc, targetQFolder, true);
+								Database.MoveFromQBoxToQBox(firstersc, targetQFolder, true);
 								// Returns, so later paths in the same drop are not processed.
 								return;
 							}
 							else
 							{
-								Shortcut xbsc = QC.XBoxItems.Shortcuts.FindByFileName(path);
+								Shortcut xbsc = Database.XBoxItems.Shortcuts.FindByFileName(path);
 								if (xbsc != null)
 								{
-									QC.MoveFromQBoxToQBox(xbsc, targetQFolder, true);
+									Database.MoveFromQBoxToQBox(xbsc, targetQFolder, true);
 									continue;
 								}
 								else if (LinkerUtil.General.IsLicenseValid)
@@ -1334,16 +1334,16 @@ namespace Linker.CustomControls
 					// path ends the whole drop.
 					if (scShortcut.TargetIsFileFolder || scShortcut.TargetIsWebShortcut)
 						return;
-					Shortcut scInInbox = QC.InboxItems.Shortcuts.FindByFileName(path);
+					Shortcut scInInbox = Database.InboxItems.Shortcuts.FindByFileName(path);
 					// Unlike the other drop targets, an inbox shortcut is moved here even when the
 					// drag did not come from the inbox grid.
 					if (scInInbox != null)
 					{
-						QC.MoveFromInboxToXBox(scInInbox);
+						Database.MoveFromInboxToXBox(scInInbox);
 					}
 					else
 					{
-						List<Shortcut> qbScList = QC.QBoxItems.Root.FindAllShortcutByFileName(path, true);
+						List<Shortcut> qbScList = Database.QBoxItems.Root.FindAllShortcutByFileName(path, true);
 						Shortcut qbSc = null;
 						// Only a copy in the folder currently loaded in the list view is moved;
 						// copies in other folders are ignored.
@@ -1362,18 +1362,18 @@ namespace Linker.CustomControls
 						}
 						if (qbSc != null)
 						{
-							QC.MoveFromQBoxToXBox(qbSc);
+							Database.MoveFromQBoxToXBox(qbSc);
 							continue;
 						}
 						else
 						{
-							Shortcut xbsc = QC.XBoxItems.Shortcuts.FindByFileName(path);
+							Shortcut xbsc = Database.XBoxItems.Shortcuts.FindByFileName(path);
 							// A path already in the ignore box is skipped; only new paths are
 							// added.
 							if (xbsc == null)
 							{
 								Shortcut newXboxScut = new Shortcut(path, ShortcutType.Xbox);
-								QC.XBoxItems.Shortcuts.Add(newXboxScut, true, ShortcutType.Xbox, false, UpdateActions.None);
+								Database.XBoxItems.Shortcuts.Add(newXboxScut, true, ShortcutType.Xbox, false, UpdateActions.None);
 								LogManager.GetInstance().SaveUserLog(LogUser.ActionType.XBOX_CREATE, newXboxScut.GetFileName(), newXboxScut.FileName, newXboxScut.Name);
 							}
 						}
@@ -1516,18 +1516,18 @@ namespace Linker.CustomControls
 						#region Add Root, Qbox and QFolders
 						TreeNode tn = new TreeNode();
 						tn.Text = LinkerUtil.General.ApplicationName;
-						tn.Name = QC.QBoxItems.Root.Name;
-						tn.Tag = QC.QBoxItems.Root;
+						tn.Name = Database.QBoxItems.Root.Name;
+						tn.Tag = Database.QBoxItems.Root;
 						// Each model object keeps its tree node so other code can reach it, for
 						// example for drops and selection.
-						QC.QBoxItems.Root.MyTreeNode = tn;
+						Database.QBoxItems.Root.MyTreeNode = tn;
 						tn.ImageIndex = 5;
 						tn.SelectedImageIndex = 5;
 						Nodes.Add(tn);
 
 						// add qboxes
-						if (QC.QBoxItems.Root.ChildFolders.Count > 0)
-							AddQBoxFoldersToTreeView(tn, QC.QBoxItems.Root);
+						if (Database.QBoxItems.Root.ChildFolders.Count > 0)
+							AddQBoxFoldersToTreeView(tn, Database.QBoxItems.Root);
 						this.SelectedNode = tn;
 						this.Nodes[0].Expand();
 						this.Sort();
@@ -1537,12 +1537,12 @@ namespace Linker.CustomControls
 						TreeNode tnXBox = new TreeNode();
 						tnXBox.Text = AppResources.jw();
 						tnXBox.Name = "XBox";
-						tnXBox.Tag = QC.XBoxItems;
+						tnXBox.Tag = Database.XBoxItems;
 						tnXBox.ImageIndex = 1;
 						tnXBox.SelectedImageIndex = 1;
 						tnXBox.ToolTipText = AppResources.ot();
 						Nodes.Add(tnXBox);
-						QC.XBoxItems.MyTreeNode = tnXBox;
+						Database.XBoxItems.MyTreeNode = tnXBox;
 						#endregion
 
 						#region Add Search Items
@@ -1550,14 +1550,14 @@ namespace Linker.CustomControls
 						TreeNode tnSearch = new TreeNode();
 						tnSearch.Text = AppResources.ni();
 						tnSearch.Name = "Search";
-						tnSearch.Tag = QC.SearchItems;
+						tnSearch.Tag = Database.SearchItems;
 						tnSearch.ImageIndex = 6;
 						tnSearch.SelectedImageIndex = 6;
 						tnSearch.ToolTipText = AppResources.ld();
 						Nodes.Add(tnSearch);
 
-						QC.SearchItems.MyTreeNode = tnSearch;
-						QC.SearchItems.MyTreeView = this;
+						Database.SearchItems.MyTreeNode = tnSearch;
+						Database.SearchItems.MyTreeView = this;
 
 						#endregion
 
@@ -1566,19 +1566,19 @@ namespace Linker.CustomControls
 						TreeNode tnFolderless = new TreeNode();
 						tnFolderless.Text = AppResources.ph();
 						tnFolderless.Name = "Folderless";
-						tnFolderless.Tag = QC.FolderlessItems;
+						tnFolderless.Tag = Database.FolderlessItems;
 						tnFolderless.ImageIndex = 5;
 						tnFolderless.SelectedImageIndex = 5;
 						tnFolderless.ToolTipText = AppResources.lb();
 						Nodes.Add(tnFolderless);
 
-						QC.FolderlessItems.MyTreeNode = tnFolderless;
-						QC.FolderlessItems.MyTreeView = this;
+						Database.FolderlessItems.MyTreeNode = tnFolderless;
+						Database.FolderlessItems.MyTreeView = this;
 
 						// Untagged items reuse the folderless node; there is no separate untagged
 						// node.
-						QC.UntaggedItems.MyTreeNode = tnFolderless;
-						QC.UntaggedItems.MyTreeView = this;
+						Database.UntaggedItems.MyTreeNode = tnFolderless;
+						Database.UntaggedItems.MyTreeView = this;
 
 						#endregion
 					}
@@ -1814,7 +1814,7 @@ namespace Linker.CustomControls
 					// The tag is stripped from shortcuts in all folders (searched recursively),
 					// the inbox, the ignore box and folderless items before the tag itself is
 					// deleted.
-					QFolder qf = QC.QBoxItems.Root;
+					QFolder qf = Database.QBoxItems.Root;
 					List<string> searchTags = new List<string>();
 					searchTags.Add(deleteTag);
 					List<Shortcut> foundItems = qf.FindAllShortcutsByTags(searchTags, true);
@@ -1823,23 +1823,23 @@ namespace Linker.CustomControls
 						s.RemoveTag(deleteTag);
 					}
 					
-					foundItems = QC.InboxItems.Shortcuts.FindAllByTags(searchTags);
+					foundItems = Database.InboxItems.Shortcuts.FindAllByTags(searchTags);
 					foreach (Shortcut s in foundItems)
 					{
 						s.RemoveTag(deleteTag);
 					}
-					foundItems = QC.XBoxItems.Shortcuts.FindAllByTags(searchTags);
+					foundItems = Database.XBoxItems.Shortcuts.FindAllByTags(searchTags);
 					foreach (Shortcut s in foundItems)
 					{
 						s.RemoveTag(deleteTag);
 					}
-					foundItems = QC.FolderlessItems.Shortcuts.FindAllByTags(searchTags);
+					foundItems = Database.FolderlessItems.Shortcuts.FindAllByTags(searchTags);
 					foreach (Shortcut s in foundItems)
 					{
 						s.RemoveTag(deleteTag);
 					}
-					QC.Tags.Remove(deleteTag);
-					QC.RemoveFromDatabase(deleteTag);
+					Database.Tags.Remove(deleteTag);
+					Database.RemoveFromDatabase(deleteTag);
 					MyTagList.Items[index].Remove();
 				}
 				MyTagList.Focus();
