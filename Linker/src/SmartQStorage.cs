@@ -165,7 +165,7 @@ internal sealed class SmartQStorage
                             else
                             {
                                 string folderPath = shortcut.ParentFolderPath;
-                                TreeNode tmpParentFolderNode = SmartQDatabase.GetInstance().QBoxItems.MyTreeView.AccessQFolderNodeList(folderPath, SmartQDatabase.GetInstance().QBoxItems.MyTreeView.Nodes);
+                                TreeNode tmpParentFolderNode = SmartQDatabase.GetInstance().QBoxItems.MyTreeView.FindNodeByFolderPath(folderPath, SmartQDatabase.GetInstance().QBoxItems.MyTreeView.Nodes);
                                 if (tmpParentFolderNode != null)
                                 {
                                     QFolder qBoxFolder = tmpParentFolderNode.Tag as QFolder;
@@ -275,7 +275,7 @@ internal sealed class SmartQStorage
                                 // "Root/Docs/Old" gives "Root/Docs"; a path without '/' throws and
                                 // ends the restore.
                                 string folderPath = tmpParentFolder.FolderPath.Substring(0, tmpParentFolder.FolderPath.LastIndexOf('/'));
-                                TreeNode tmpParentFolderNode = SmartQDatabase.GetInstance().QBoxItems.MyTreeView.AccessQFolderNodeList(folderPath, SmartQDatabase.GetInstance().QBoxItems.MyTreeView.Nodes);
+                                TreeNode tmpParentFolderNode = SmartQDatabase.GetInstance().QBoxItems.MyTreeView.FindNodeByFolderPath(folderPath, SmartQDatabase.GetInstance().QBoxItems.MyTreeView.Nodes);
 
                                 if (tmpParentFolderNode != null)
                                 {

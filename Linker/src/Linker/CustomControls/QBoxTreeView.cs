@@ -267,14 +267,6 @@ namespace Linker.CustomControls
 		}
 
 		/// <summary>
-		/// The name SmartQStorage uses for FindNodeByFolderPath.
-		/// </summary>
-		internal TreeNode AccessQFolderNodeList(string lookFor, TreeNodeCollection tn)
-		{
-			return FindNodeByFolderPath(lookFor, tn);
-		}
-
-		/// <summary>
 		/// Get user settings as serialized class
 		/// </summary>
 		/// <returns></returns>
@@ -1472,14 +1464,6 @@ namespace Linker.CustomControls
 				MyListView.AllowDrop = true;
 			}
 			EndUpdate();
-		}
-
-		/// <summary>
-		/// The name FrmExplorer uses for ShowNodeContent.
-		/// </summary>
-		internal void DisplayItemsOfSelectedNode(TreeNode tn)
-		{
-			ShowNodeContent(tn);
 		}
 
 		/// <summary>

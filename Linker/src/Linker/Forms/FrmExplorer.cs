@@ -396,7 +396,7 @@ namespace Linker.Forms {
                             // Redraws the main tree's current node so the new shortcut shows up
                             // there at once. This is skipped when nothing is selected.
                             if( SmartQDatabase.SmartQDatabase.GetInstance().QBoxItems.MyTreeView.SelectedNode != null ) {
-                                SmartQDatabase.SmartQDatabase.GetInstance().QBoxItems.MyTreeView.DisplayItemsOfSelectedNode( SmartQDatabase.SmartQDatabase.GetInstance().QBoxItems.MyTreeView.SelectedNode );
+                                SmartQDatabase.SmartQDatabase.GetInstance().QBoxItems.MyTreeView.ShowNodeContent( SmartQDatabase.SmartQDatabase.GetInstance().QBoxItems.MyTreeView.SelectedNode );
                             }
 
                             isShortcutAdded = true;
@@ -456,7 +456,7 @@ namespace Linker.Forms {
                             } else {
                                 // Without tags, the main tree shows the untagged items node,
                                 // whatever node was selected before.
-                                SmartQDatabase.SmartQDatabase.GetInstance().QBoxItems.MyTreeView.DisplayItemsOfSelectedNode( SmartQDatabase.SmartQDatabase.GetInstance().QBoxItems.MyTreeView.Nodes[QBox.NODE_UNTAGGED_ITEMS] );
+                                SmartQDatabase.SmartQDatabase.GetInstance().QBoxItems.MyTreeView.ShowNodeContent( SmartQDatabase.SmartQDatabase.GetInstance().QBoxItems.MyTreeView.Nodes[QBox.NODE_UNTAGGED_ITEMS] );
                             }
 
                             isShortcutAdded = true;
@@ -482,7 +482,7 @@ namespace Linker.Forms {
                             LogManager.GetInstance().SaveUserLog( LogUser.ActionType.QUICKLINKS_CREATE, findShortcut.GetFileName(), findShortcut.FileName, findShortcut.Name );
 
                             if( SmartQDatabase.SmartQDatabase.GetInstance().QBoxItems.MyTreeView.SelectedNode != null ) {
-                                SmartQDatabase.SmartQDatabase.GetInstance().QBoxItems.MyTreeView.DisplayItemsOfSelectedNode( SmartQDatabase.SmartQDatabase.GetInstance().QBoxItems.MyTreeView.SelectedNode );
+                                SmartQDatabase.SmartQDatabase.GetInstance().QBoxItems.MyTreeView.ShowNodeContent( SmartQDatabase.SmartQDatabase.GetInstance().QBoxItems.MyTreeView.SelectedNode );
                             }
 
                             isShortcutAdded = true;
@@ -507,7 +507,7 @@ namespace Linker.Forms {
                             LogManager.GetInstance().SaveUserLog( LogUser.ActionType.QUICKLINKS_CREATE, findShortcut.GetFileName(), findShortcut.FileName, findShortcut.Name );
 
                             if( SmartQDatabase.SmartQDatabase.GetInstance().QBoxItems.MyTreeView.SelectedNode != null ) {
-                                SmartQDatabase.SmartQDatabase.GetInstance().QBoxItems.MyTreeView.DisplayItemsOfSelectedNode( SmartQDatabase.SmartQDatabase.GetInstance().QBoxItems.MyTreeView.SelectedNode );
+                                SmartQDatabase.SmartQDatabase.GetInstance().QBoxItems.MyTreeView.ShowNodeContent( SmartQDatabase.SmartQDatabase.GetInstance().QBoxItems.MyTreeView.SelectedNode );
                             }
 
                             isShortcutAdded = true;

@@ -175,7 +175,7 @@ namespace Linker.Forms
                 }
                 else
                 {
-                    this.qBoxTreeView.DisplayItemsOfSelectedNode(this.qBoxTreeView.SelectedNode);
+                    this.qBoxTreeView.ShowNodeContent(this.qBoxTreeView.SelectedNode);
                 }
             }
             catch (Exception ex)
