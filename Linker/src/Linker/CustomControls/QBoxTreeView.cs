@@ -474,8 +474,7 @@ namespace Linker.CustomControls
 		{
 			// Shortcuts are handled on key release. Delete passes null, so the selected folder is
 			// removed.
-			KeyEventArgs s = e;
-			if (s.KeyCode == Keys.F2)
+			if (e.KeyCode == Keys.F2)
 			{
 				BeginRenameFolder();
 			}
