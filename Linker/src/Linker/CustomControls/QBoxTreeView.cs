@@ -24,13 +24,13 @@ namespace Linker.CustomControls
 		#region Private fields
 
 		// Holds the time a rename was last started by a click
-		private DateTime lastPaint = DateTime.MinValue;
+		private DateTime lastRenameClick = DateTime.MinValue;
 
 		// Used for double click events
 		private DateTime lastClick = DateTime.MinValue;
 
 		// Used for double click events
-		private TreeNode lastSelectedNode2 = null;
+		private TreeNode lastClickedNode = null;
 
 		// Holds the node last highlighted while dragging over the tree
 		private TreeNode nullTn;
@@ -360,13 +360,13 @@ namespace Linker.CustomControls
 			try
 			{
 				DateTime thisClick = DateTime.Now;
-				TimeSpan ts = thisClick.Subtract(lastPaint);
+				TimeSpan ts = thisClick.Subtract(lastRenameClick);
 
 				// On Windows Vista and later there is a default rename when a mouse double-click occurs on label
 				if (Environment.OSVersion.Version.Major < 6)
 				{
 					// TimeSpan.Seconds is the whole-second component, so this passes only while
-					// under one full second has gone by (0.9 s gives 0). lastPaint is set by the
+					// under one full second has gone by (0.9 s gives 0). lastRenameClick is set by the
 					// slow second click in QBoxTreeView_MouseClick.
 					if (ts.Seconds < 0.6 && e.Node.IsEditing == false)
 					{
@@ -526,7 +526,7 @@ namespace Linker.CustomControls
 				if (hTest.Location == TreeViewHitTestLocations.Label)
 				{
 					TimeSpan ts = TimeSpan.MinValue;
-					if (this.lastSelectedNode2 != null && hTest.Node == this.lastSelectedNode2)
+					if (this.lastClickedNode != null && hTest.Node == this.lastClickedNode)
 					{
 						ts = DateTime.Now.Subtract(this.lastClick);
 						// Seconds is an integer component, so this passes for 1 or 2, meaning a
@@ -534,11 +534,11 @@ namespace Linker.CustomControls
 						// after the first. A faster second click is left to the native control.
 						if (ts.Seconds > 0.6 && ts.Seconds < 3.0)
 						{
-							this.lastPaint = DateTime.Now;
+							this.lastRenameClick = DateTime.Now;
 							this.BeginRenameFolder();
 						}
 					}
-					this.lastSelectedNode2 = this.SelectedNode;
+					this.lastClickedNode = this.SelectedNode;
 					this.lastClick = DateTime.Now;
 				}
 			}
