@@ -25,7 +25,7 @@ namespace Linker.Forms
         /// <summary>
         /// Imports the old XML database into SQLite; the ProgressDialog advances while it is busy.
         /// </summary>
-        internal BackgroundWorker app;
+        internal BackgroundWorker importWorker;
         /// <summary>
         /// Runs the offline comparison of the watched folders after start.
         /// </summary>
@@ -277,7 +277,7 @@ namespace Linker.Forms
                 this.CloseSplashScreen = true;
 
                 this._progressDialog = new ProgressDialog(this, false);
-                this.app.RunWorkerAsync();
+                this.importWorker.RunWorkerAsync();
                 this._progressDialog.ShowDialog();
             }
 
@@ -372,7 +372,7 @@ namespace Linker.Forms
             this.miSettings = new System.Windows.Forms.ToolStripMenuItem();
             this.toolStripSeparator1 = new System.Windows.Forms.ToolStripSeparator();
             this.miExit = new System.Windows.Forms.ToolStripMenuItem();
-            this.app = new System.ComponentModel.BackgroundWorker();
+            this.importWorker = new System.ComponentModel.BackgroundWorker();
             this.monitorWorker = new System.ComponentModel.BackgroundWorker();
             this.trayMenu.SuspendLayout();
             this.SuspendLayout();
@@ -420,16 +420,16 @@ namespace Linker.Forms
                 this.ExitApplication();
             });
             // 
-            // app
+            // importWorker
             // 
-            this.app.DoWork += new System.ComponentModel.DoWorkEventHandler((object s, DoWorkEventArgs a) =>
+            this.importWorker.DoWork += new System.ComponentModel.DoWorkEventHandler((object s, DoWorkEventArgs a) =>
             {
                 string xmlPath = SmartQDatabase.SmartQDatabase.GetInstance().DatabaseXmlPath;
 
                 SmartQStorage.ExportXml(xmlPath, this._databasePath, this._progressDialog);
                 SmartQStorage.ImportXml(xmlPath, this._databasePath, this._progressDialog);
             });
-            this.app.RunWorkerCompleted += new System.ComponentModel.RunWorkerCompletedEventHandler((object s, RunWorkerCompletedEventArgs a) =>
+            this.importWorker.RunWorkerCompleted += new System.ComponentModel.RunWorkerCompletedEventHandler((object s, RunWorkerCompletedEventArgs a) =>
             {
                 if (a.Error != null)
                     LogManager.GetInstance().SaveLogException(a.Error);

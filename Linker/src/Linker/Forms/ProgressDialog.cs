@@ -106,7 +106,7 @@ namespace Linker.Forms
 			this.animationTimer.Tick += (object sender, EventArgs e) => {
 				if (useFree)
 					return;
-				if (frmTrayBar.app != null && frmTrayBar.app.IsBusy) {
+				if (frmTrayBar.importWorker != null && frmTrayBar.importWorker.IsBusy) {
 					if (progressBar.Value < progressBar.Maximum) {
 						progressBar.Value += 1;
 					} else {
