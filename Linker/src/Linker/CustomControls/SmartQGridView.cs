@@ -184,13 +184,13 @@ namespace Linker.CustomControls
         /// </summary>
         protected void ShowNoteDialog(Shortcut sc)
         {
-            SmartQDatabase.SmartQDatabase qc = SmartQDatabase.SmartQDatabase.GetInstance();
+            SmartQDatabase.SmartQDatabase db = SmartQDatabase.SmartQDatabase.GetInstance();
             NoteDialog dialog = new NoteDialog(this);
             dialog.secondTextBox.Text = sc.Note;
             dialog.searchTextBox.Text = sc.Tags;
             // The known tags are offered only after the text is set, so the dialog opens without
             // its suggestion list.
-            dialog.searchTextBox.AutoCompleteCustomSource.AddRange(qc.Tags.ToArray());
+            dialog.searchTextBox.AutoCompleteCustomSource.AddRange(db.Tags.ToArray());
             if (dialog.ShowDialog() != DialogResult.OK)
                 return;
 
@@ -201,8 +201,8 @@ namespace Linker.CustomControls
                 sc.MyDataRow[FieldNames.Notes.ToString()] = sc.Note;
                 sc.MyDataRow[FieldNames.Tags.ToString()] = sc.Tags;
             }
-            qc.UpdateInDatabase(sc, sc.ShortcutType, UpdateActions.ScAddNote);
-            qc.UpdateInDatabase(sc, sc.ShortcutType, UpdateActions.ScUpdateTags);
+            db.UpdateInDatabase(sc, sc.ShortcutType, UpdateActions.ScAddNote);
+            db.UpdateInDatabase(sc, sc.ShortcutType, UpdateActions.ScUpdateTags);
         }
 
         private void AddFieldColumn(FieldNames field, string headerText, int width)
