@@ -469,8 +469,7 @@ namespace Linker.CustomControls
             {
                 if ((row.DataBoundItem as DataRowView).Row[FieldNames.rowid.ToString()].ToString() == rowid)
                 {
-                    DataGridViewRow foundRow = row;
-                    return foundRow;
+                    return row;
                 }
             }
             return null;
