@@ -532,10 +532,8 @@ namespace Linker.Forms {
         private void listView1_ColumnClick( object sender, ColumnClickEventArgs e ) {
             // Clicking the sorted column again flips its direction. Clicking another column sorts
             // it ascending.
-            ColumnClickEventArgs ccE = e;
-
             // Determine if clicked column is already the column that is being sorted.
-            if( ccE.Column == this.mClsListViewColumnSorter.SortColumn ) {
+            if( e.Column == this.mClsListViewColumnSorter.SortColumn ) {
                 // Reverse the current sort direction for this column.
                 if( this.mClsListViewColumnSorter.SortOrder == SortOrder.Ascending ) {
                     this.mClsListViewColumnSorter.SortOrder = SortOrder.Descending;
@@ -736,13 +734,11 @@ namespace Linker.Forms {
         /// Only the headers are custom drawn. Rows and cells use the default drawing.
         /// </summary>
         private void listView1_DrawItem( object sender, DrawListViewItemEventArgs e ) {
-            DrawListViewItemEventArgs de = e;
-            de.DrawDefault = true;
+            e.DrawDefault = true;
         }
 
         private void listView1_DrawSubItem( object sender, DrawListViewSubItemEventArgs e ) {
-            DrawListViewSubItemEventArgs de = e;
-            de.DrawDefault = true;
+            e.DrawDefault = true;
         }
 
         /// <summary>
