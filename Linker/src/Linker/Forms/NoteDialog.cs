@@ -251,8 +251,7 @@ namespace Linker.Forms
 			using (Graphics g = Graphics.FromHwnd(tb.Handle)) {
 				// Only text before the caret is measured, so the list follows the caret rather
 				// than the end of the text.
-				SizeF size = g.MeasureString(tb.Text.Substring(0, tb.SelectionStart), tb.Font);
-				return size;
+				return g.MeasureString(tb.Text.Substring(0, tb.SelectionStart), tb.Font);
 			}
 		}
 
@@ -288,11 +287,10 @@ namespace Linker.Forms
 
 		void WordChoice_KeyUp(object sender, KeyEventArgs e)
 		{
-			// 13 is Enter and 27 is Escape.
-			if (e.KeyValue == 13 && suggestionsListBox.Visible) {// enter
+			if (e.KeyCode == Keys.Enter && suggestionsListBox.Visible) {
 				InsertValueOnTextBox();
 			}
-			if (e.KeyValue == 27) {//esc
+			if (e.KeyCode == Keys.Escape) {
 				searchTextBox.Focus();
 				suggestionsListBox.Visible = false;
 			}
