@@ -64,7 +64,7 @@ namespace Linker.Forms
 			this.firstTextBox.BackColor = Color.White;
 			this.firstTextBox.BorderStyle = BorderStyle.FixedSingle;
 			this.firstTextBox.Name = StringTable.Q00_55;
-			this.firstTextBox.KeyUp += new KeyEventHandler(this.Button2_KeyUp);
+			this.firstTextBox.KeyUp += new KeyEventHandler(this.FirstTextBox_KeyUp);
 			// 
 			// cancelButton
 			// 
@@ -88,7 +88,7 @@ namespace Linker.Forms
 			this.searchTextBox.AutoCompleteSource = AutoCompleteSource.CustomSource;
 			this.searchTextBox.BorderStyle = BorderStyle.FixedSingle;
 			this.searchTextBox.Name = StringTable.Q00_76;
-			this.searchTextBox.TextChanged += new EventHandler(this.TextBox2_TextChanged);
+			this.searchTextBox.TextChanged += new EventHandler(this.SearchTextBox_TextChanged);
 			this.searchTextBox.KeyUp += (object sender, KeyEventArgs e) => {
 				if (e.KeyCode == Keys.Down || e.KeyCode == Keys.Right) {
 					if (suggestionsListBox.Visible) {
@@ -201,7 +201,7 @@ namespace Linker.Forms
 			this.Close();
 		}
 
-		void TextBox2_TextChanged(object sender, EventArgs e)
+		void SearchTextBox_TextChanged(object sender, EventArgs e)
 		{
 			// An empty box clears the word state so no stale suggestions stay visible.
 			if (searchTextBox.Text.Length == 0) {
@@ -333,7 +333,7 @@ namespace Linker.Forms
 			}
 		}
 
-		void Button2_KeyUp(object sender, KeyEventArgs e)
+		void FirstTextBox_KeyUp(object sender, KeyEventArgs e)
 		{
 			// Enter and Escape act only while no suggestion list is open, so those keys do not
 			// close the dialog while a suggestion is being picked.
