@@ -10,7 +10,7 @@ namespace Linker.Forms
 	public class ProgressDialog : Form
 	{
 		/// <summary>
-		/// Its app field is polled by the timer to decide whether the bar should advance.
+		/// Its importWorker is polled by the timer to decide whether the bar should advance.
 		/// </summary>
 		private FrmTrayBar frmTrayBar;
 		private bool useFree;
