@@ -51,7 +51,7 @@ namespace Linker.Forms
 			this.AutoScaleDimensions = new System.Drawing.SizeF(96F, 96F);
 			this.AutoScaleMode = AutoScaleMode.Dpi;
 			this.BackColor = SystemColors.Control;
-			this.BackgroundImage = (Image)AppResources.panel;
+			this.BackgroundImage = AppResources.panel;
 			this.BackgroundImageLayout = ImageLayout.Stretch;
 			this.ClientSize = new System.Drawing.Size(380, 382);
 			this.ControlBox = false;
