@@ -109,9 +109,7 @@ namespace Linker.Forms
             try
             {
                 this.Cursor = Cursors.WaitCursor;
-                SourceFoldersSettings sourceFolderSettings = new SourceFoldersSettings(this._frmTray.DatabasePath, LinkerUserSettings.UserAppSettings.GetInstance().BackupPath);
-
-                _folderSettings = sourceFolderSettings;
+                _folderSettings = new SourceFoldersSettings(this._frmTray.DatabasePath, LinkerUserSettings.UserAppSettings.GetInstance().BackupPath);
 
                 // Folders are saved only once the folder tab has been listed. Before that,
                 // _newWatchedFolderList is still empty and would overwrite the stored folders with
