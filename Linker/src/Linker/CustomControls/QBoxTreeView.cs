@@ -24,13 +24,13 @@ namespace Linker.CustomControls
 		#region Private fields
 
 		// Holds the time a rename was last started by a click
-		private DateTime lastPaint = DateTime.MinValue;
+		private DateTime lastRenameClick = DateTime.MinValue;
 
 		// Used for double click events
 		private DateTime lastClick = DateTime.MinValue;
 
 		// Used for double click events
-		private TreeNode lastSelectedNode2 = null;
+		private TreeNode lastClickedNode = null;
 
 		// Holds the node last highlighted while dragging over the tree
 		private TreeNode nullTn;
@@ -179,7 +179,7 @@ namespace Linker.CustomControls
 
 		#endregion
 
-		private SmartQDatabase.SmartQDatabase QC
+		private SmartQDatabase.SmartQDatabase Database
 		{
 			get
 			{
@@ -264,14 +264,6 @@ namespace Linker.CustomControls
 				}
 			}
 			return null;
-		}
-
-		/// <summary>
-		/// The name SmartQStorage uses for FindNodeByFolderPath.
-		/// </summary>
-		internal TreeNode AccessQFolderNodeList(string lookFor, TreeNodeCollection tn)
-		{
-			return FindNodeByFolderPath(lookFor, tn);
 		}
 
 		/// <summary>
@@ -368,13 +360,13 @@ namespace Linker.CustomControls
 			try
 			{
 				DateTime thisClick = DateTime.Now;
-				TimeSpan ts = thisClick.Subtract(lastPaint);
+				TimeSpan ts = thisClick.Subtract(lastRenameClick);
 
 				// On Windows Vista and later there is a default rename when a mouse double-click occurs on label
 				if (Environment.OSVersion.Version.Major < 6)
 				{
 					// TimeSpan.Seconds is the whole-second component, so this passes only while
-					// under one full second has gone by (0.9 s gives 0). lastPaint is set by the
+					// under one full second has gone by (0.9 s gives 0). lastRenameClick is set by the
 					// slow second click in QBoxTreeView_MouseClick.
 					if (ts.Seconds < 0.6 && e.Node.IsEditing == false)
 					{
@@ -482,8 +474,7 @@ namespace Linker.CustomControls
 		{
 			// Shortcuts are handled on key release. Delete passes null, so the selected folder is
 			// removed.
-			KeyEventArgs s = e;
-			if (s.KeyCode == Keys.F2)
+			if (e.KeyCode == Keys.F2)
 			{
 				BeginRenameFolder();
 			}
@@ -524,7 +515,7 @@ namespace Linker.CustomControls
 			if (e.Button == MouseButtons.Right)
 			{
 				// The ignore box node gets no context menu.
-				if (hTest.Node != QC.XBoxItems.MyTreeNode)
+				if (hTest.Node != Database.XBoxItems.MyTreeNode)
 				{
 					MyContextMenu.Show(Control.MousePosition.X, Control.MousePosition.Y);
 				}
@@ -535,7 +526,7 @@ namespace Linker.CustomControls
 				if (hTest.Location == TreeViewHitTestLocations.Label)
 				{
 					TimeSpan ts = TimeSpan.MinValue;
-					if (this.lastSelectedNode2 != null && hTest.Node == this.lastSelectedNode2)
+					if (this.lastClickedNode != null && hTest.Node == this.lastClickedNode)
 					{
 						ts = DateTime.Now.Subtract(this.lastClick);
 						// Seconds is an integer component, so this passes for 1 or 2, meaning a
@@ -543,11 +534,11 @@ namespace Linker.CustomControls
 						// after the first. A faster second click is left to the native control.
 						if (ts.Seconds > 0.6 && ts.Seconds < 3.0)
 						{
-							this.lastPaint = DateTime.Now;
+							this.lastRenameClick = DateTime.Now;
 							this.BeginRenameFolder();
 						}
 					}
-					this.lastSelectedNode2 = this.SelectedNode;
+					this.lastClickedNode = this.SelectedNode;
 					this.lastClick = DateTime.Now;
 				}
 			}
@@ -757,7 +748,7 @@ namespace Linker.CustomControls
 				if (LinkerUtil.General.IsLicenseValid && target != null && MyListView.GetDataSourceType () != DataSourceType.SBox)
 				{
 					List<string> tags = new List<string>();
-					foreach (ListViewItem tagItem in QC.InboxItems.MyGridView.MainForm.lvTagList.SelectedItems)
+					foreach (ListViewItem tagItem in Database.InboxItems.MyGridView.MainForm.lvTagList.SelectedItems)
 					{
 						tags.Add(tagItem.Text);
 					}
@@ -795,7 +786,7 @@ namespace Linker.CustomControls
 					{
 						// Only tagged targets use the tags selected in the tag list. If none are
 						// selected, SwitchTagIsEmpty is given the shortcut.
-						newSc.Tags = QC.GetTagStringFromTagList(tags);
+						newSc.Tags = Database.GetTagStringFromTagList(tags);
 						if (String.IsNullOrEmpty(newSc.Tags))
 						{
 							MyListView.SwitchTagIsEmpty(newSc);
@@ -928,13 +919,13 @@ namespace Linker.CustomControls
 				{
 					// An item dragged from the inbox grid is moved out of the inbox. Any other
 					// path becomes a new shortcut, but only with a valid license.
-					Shortcut scInInbox = QC.InboxItems.Shortcuts.FindByFileName(path);
+					Shortcut scInInbox = Database.InboxItems.Shortcuts.FindByFileName(path);
 					if (SmartQDatabase.SmartQDatabase.GetInstance().InboxItems.MyGridView.Dragging && scInInbox != null)
 					{
-						QC.InboxItems.Shortcuts.Remove(scInInbox);
+						Database.InboxItems.Shortcuts.Remove(scInInbox);
 						scInInbox.ShortcutType = ShortcutType.Qbox;
 						// is there a shortcut with the same target path?
-						Shortcut alreadyInUntaggedItems = QC.UntaggedItems.Shortcuts.FindByFileName(path);
+						Shortcut alreadyInUntaggedItems = Database.UntaggedItems.Shortcuts.FindByFileName(path);
 						if (alreadyInUntaggedItems != null)
 						{
 							scInInbox.Remove(false, true);
@@ -942,14 +933,14 @@ namespace Linker.CustomControls
 							// are not processed. The finally block still clears the drag flags.
 							return;
 						}
-						QC.UpdateInDatabase(scInInbox, ShortcutType.Tag, UpdateActions.ScUpdateTags);
+						Database.UpdateInDatabase(scInInbox, ShortcutType.Tag, UpdateActions.ScUpdateTags);
 						SmartQDatabase.SmartQDatabase.GetInstance().UntaggedItems.Shortcuts.Add(scInInbox, false, scInInbox.ShortcutType, false, UpdateActions.None);
 						SmartQDatabase.SmartQDatabase.GetInstance().FolderlessItems.Shortcuts.Add(scInInbox, false, scInInbox.ShortcutType, false, UpdateActions.None);
 					}
 					else
 					{
 						// is there a shortcut with the same target path?
-						Shortcut alreadyInUntaggedItems = QC.UntaggedItems.Shortcuts.FindByFileName(path);
+						Shortcut alreadyInUntaggedItems = Database.UntaggedItems.Shortcuts.FindByFileName(path);
 						// A path already among untagged items ends the whole drop.
 						if (alreadyInUntaggedItems != null)
 							return;
@@ -983,13 +974,13 @@ namespace Linker.CustomControls
 			{
 				foreach (string path in sourceItems)
 				{
-					Shortcut scInInbox = QC.InboxItems.Shortcuts.FindByFileName(path);
+					Shortcut scInInbox = Database.InboxItems.Shortcuts.FindByFileName(path);
 					if (SmartQDatabase.SmartQDatabase.GetInstance().InboxItems.MyGridView.Dragging && scInInbox != null)
 					{
-						QC.InboxItems.Shortcuts.Remove(scInInbox);
+						Database.InboxItems.Shortcuts.Remove(scInInbox);
 						scInInbox.ShortcutType = ShortcutType.Qbox;
 						// is there a shortcut with the same target path?
-						Shortcut alreadyInFirsterItems = QC.FolderlessItems.Shortcuts.FindByFileName(path);
+						Shortcut alreadyInFirsterItems = Database.FolderlessItems.Shortcuts.FindByFileName(path);
 						// Same rule as for untagged items: the first duplicate ends the drop for
 						// all later paths.
 						if (alreadyInFirsterItems != null)
@@ -997,14 +988,14 @@ namespace Linker.CustomControls
 							scInInbox.Remove(false, true);
 							return;
 						}
-						QC.UpdateInDatabase(scInInbox, ShortcutType.Qbox, UpdateActions.MoveFromInboxToQbox);
+						Database.UpdateInDatabase(scInInbox, ShortcutType.Qbox, UpdateActions.MoveFromInboxToQbox);
 						SmartQDatabase.SmartQDatabase.GetInstance().UntaggedItems.Shortcuts.Add(scInInbox, false, scInInbox.ShortcutType, false, UpdateActions.None);
 						SmartQDatabase.SmartQDatabase.GetInstance().FolderlessItems.Shortcuts.Add(scInInbox, false, scInInbox.ShortcutType, false, UpdateActions.None);
 					}
 					else
 					{
 						// is there a shortcut with the same target path?
-						Shortcut alreadyInFirsterItems = QC.FolderlessItems.Shortcuts.FindByFileName(path);
+						Shortcut alreadyInFirsterItems = Database.FolderlessItems.Shortcuts.FindByFileName(path);
 						if (alreadyInFirsterItems != null)
 							return;
 						if (LinkerUtil.General.IsLicenseValid)
@@ -1039,16 +1030,16 @@ namespace Linker.CustomControls
 			{
 				foreach (string path in sourceItems)
 				{
-					Shortcut scInInbox = QC.InboxItems.Shortcuts.FindByFileName(path);
+					Shortcut scInInbox = Database.InboxItems.Shortcuts.FindByFileName(path);
 					if (SmartQDatabase.SmartQDatabase.GetInstance().InboxItems.MyGridView.Dragging && scInInbox != null)
 					{
-						QC.InboxItems.Shortcuts.Remove(scInInbox);
+						Database.InboxItems.Shortcuts.Remove(scInInbox);
 						// Works on a copy of the inbox shortcut with the chosen tags. The inbox
 						// entry is removed from the database only when its tags are merged into an
 						// existing copy.
 						sc = new Shortcut(scInInbox);
 						sc.ShortcutType = ShortcutType.Qbox;
-						sc.Tags = QC.GetTagStringFromTagList(selectedTags);
+						sc.Tags = Database.GetTagStringFromTagList(selectedTags);
 						if (String.IsNullOrEmpty(sc.Tags))
 						{
 							MyListView.SwitchTagIsEmpty(sc);
@@ -1058,19 +1049,19 @@ namespace Linker.CustomControls
 							bool newlyShortcutInsertedToQBoxDB = false;
 							// Tagged and folderless collections are reloaded first, so the lookups
 							// below see what is stored in the database.
-							QC.RefreshTaggedItems();
+							Database.RefreshTaggedItems();
 
-							Shortcut taggedItem = QC.TaggedItems.Shortcuts.FindByFileName(path);
-							List<Shortcut> qbscList = QC.QBoxItems.Root.FindAllShortcutByFileName(path, true);
-							QC.LoadFolderlessItems();
-							Shortcut folderlessItem = QC.FolderlessItems.Shortcuts.FindByFileName(path);
+							Shortcut taggedItem = Database.TaggedItems.Shortcuts.FindByFileName(path);
+							List<Shortcut> qbscList = Database.QBoxItems.Root.FindAllShortcutByFileName(path, true);
+							Database.LoadFolderlessItems();
+							Shortcut folderlessItem = Database.FolderlessItems.Shortcuts.FindByFileName(path);
 							if (taggedItem != null)
 							{
 								if (taggedItem.Tags != sc.Tags)
 								{
-									taggedItem = QC.MergeShortcutTags(sc, taggedItem);
-									QC.UpdateInDatabase(taggedItem, taggedItem.ShortcutType, UpdateActions.ScUpdateTags);
-									QC.RemoveFromDatabase(scInInbox);
+									taggedItem = Database.MergeShortcutTags(sc, taggedItem);
+									Database.UpdateInDatabase(taggedItem, taggedItem.ShortcutType, UpdateActions.ScUpdateTags);
+									Database.RemoveFromDatabase(scInInbox);
 								}
 								newlyShortcutInsertedToQBoxDB = true;
 							}
@@ -1078,9 +1069,9 @@ namespace Linker.CustomControls
 							{
 								if (folderlessItem.Tags != sc.Tags)
 								{
-									folderlessItem = QC.MergeShortcutTags(sc, folderlessItem);
-									QC.UpdateInDatabase(folderlessItem, folderlessItem.ShortcutType, UpdateActions.ScUpdateTags);
-									QC.RemoveFromDatabase(scInInbox);
+									folderlessItem = Database.MergeShortcutTags(sc, folderlessItem);
+									Database.UpdateInDatabase(folderlessItem, folderlessItem.ShortcutType, UpdateActions.ScUpdateTags);
+									Database.RemoveFromDatabase(scInInbox);
 								}
 								newlyShortcutInsertedToQBoxDB = true;
 							}
@@ -1090,11 +1081,11 @@ namespace Linker.CustomControls
 								{
 									foreach (Shortcut qbsc in qbscList)
 									{
-										sc = QC.MergeShortcutTags(sc, qbsc);
+										sc = Database.MergeShortcutTags(sc, qbsc);
 										qbsc.Tags = sc.Tags;
-										QC.UpdateInDatabase(sc, sc.ShortcutType, UpdateActions.ScUpdateTags);
+										Database.UpdateInDatabase(sc, sc.ShortcutType, UpdateActions.ScUpdateTags);
 									}
-									QC.RemoveFromDatabase(scInInbox);
+									Database.RemoveFromDatabase(scInInbox);
 									newlyShortcutInsertedToQBoxDB = true;
 								}
 							}
@@ -1103,16 +1094,16 @@ namespace Linker.CustomControls
 							// folderless or folder copy of it exists yet.
 							if (!newlyShortcutInsertedToQBoxDB)
 							{
-								QC.UpdateInDatabase(sc, ShortcutType.Tag, UpdateActions.ScUpdateTags);
+								Database.UpdateInDatabase(sc, ShortcutType.Tag, UpdateActions.ScUpdateTags);
 								SmartQDatabase.SmartQDatabase.GetInstance().TaggedItems.Shortcuts.Add(sc, false, ShortcutType.Qbox, false, UpdateActions.None);
 							}
 						}
 						else
 						{
-							Shortcut alreadyInUntaggedItems = QC.UntaggedItems.Shortcuts.FindByFileName(path);
+							Shortcut alreadyInUntaggedItems = Database.UntaggedItems.Shortcuts.FindByFileName(path);
 							if (alreadyInUntaggedItems == null)
 							{
-								QC.UpdateInDatabase(sc, ShortcutType.Tag, UpdateActions.ScUpdateTags);
+								Database.UpdateInDatabase(sc, ShortcutType.Tag, UpdateActions.ScUpdateTags);
 								SmartQDatabase.SmartQDatabase.GetInstance().UntaggedItems.Shortcuts.Add(sc, false, ShortcutType.Qbox, false, UpdateActions.None);
 							}
 						}
@@ -1124,7 +1115,7 @@ namespace Linker.CustomControls
 						if (LinkerUtil.General.IsLicenseValid)
 						{
 							Shortcut newSc = new Shortcut(path, ShortcutType.Qbox);
-							newSc.Tags = QC.GetTagStringFromTagList(selectedTags);
+							newSc.Tags = Database.GetTagStringFromTagList(selectedTags);
 							if (String.IsNullOrEmpty(newSc.Tags))
 							{
 								MyListView.SwitchTagIsEmpty(newSc);
@@ -1188,16 +1179,16 @@ namespace Linker.CustomControls
 					// moved; then a folderless copy is moved (and the drop ends); then an ignore
 					// box copy is moved; otherwise a new shortcut is created if the license is
 					// valid.
-					Shortcut scInInbox = QC.InboxItems.Shortcuts.FindByFileName(path);
+					Shortcut scInInbox = Database.InboxItems.Shortcuts.FindByFileName(path);
 					if (SmartQDatabase.SmartQDatabase.GetInstance().InboxItems.MyGridView.Dragging && scInInbox != null)
 					{
 						// drag
-						QC.MoveFromInboxToQBox(scInInbox, targetQFolder);
+						Database.MoveFromInboxToQBox(scInInbox, targetQFolder);
 					}
 					else
 					{
 						// is there a shortcut with the same targetQFolder?
-						List<Shortcut> qbScList = QC.QBoxItems.Root.FindAllShortcutByFileName(path, true);
+						List<Shortcut> qbScList = Database.QBoxItems.Root.FindAllShortcutByFileName(path, true);
 						Shortcut qbSc = null;
 						foreach (Shortcut s in qbScList)
 						{
@@ -1217,25 +1208,25 @@ namespace Linker.CustomControls
 							// A copy already in the target stays where it is.
 							if (qbSc.ParentQFolder != targetQFolder)
 							{
-								QC.MoveFromQBoxToQBox(qbSc, targetQFolder, true);
+								Database.MoveFromQBoxToQBox(qbSc, targetQFolder, true);
 							}
 							continue;
 						}
 						else
 						{
-							Shortcut firstersc = QC.FolderlessItems.Shortcuts.FindByFileName(path);
+							Shortcut firstersc = Database.FolderlessItems.Shortcuts.FindByFileName(path);
 							if (firstersc != null)
 							{
-								QC.MoveFromQBoxToQBox(firstersc, targetQFolder, true);
+								Database.MoveFromQBoxToQBox(firstersc, targetQFolder, true);
 								// Returns, so later paths in the same drop are not processed.
 								return;
 							}
 							else
 							{
-								Shortcut xbsc = QC.XBoxItems.Shortcuts.FindByFileName(path);
+								Shortcut xbsc = Database.XBoxItems.Shortcuts.FindByFileName(path);
 								if (xbsc != null)
 								{
-									QC.MoveFromQBoxToQBox(xbsc, targetQFolder, true);
+									Database.MoveFromQBoxToQBox(xbsc, targetQFolder, true);
 									continue;
 								}
 								else if (LinkerUtil.General.IsLicenseValid)
@@ -1334,16 +1325,16 @@ namespace Linker.CustomControls
 					// path ends the whole drop.
 					if (scShortcut.TargetIsFileFolder || scShortcut.TargetIsWebShortcut)
 						return;
-					Shortcut scInInbox = QC.InboxItems.Shortcuts.FindByFileName(path);
+					Shortcut scInInbox = Database.InboxItems.Shortcuts.FindByFileName(path);
 					// Unlike the other drop targets, an inbox shortcut is moved here even when the
 					// drag did not come from the inbox grid.
 					if (scInInbox != null)
 					{
-						QC.MoveFromInboxToXBox(scInInbox);
+						Database.MoveFromInboxToXBox(scInInbox);
 					}
 					else
 					{
-						List<Shortcut> qbScList = QC.QBoxItems.Root.FindAllShortcutByFileName(path, true);
+						List<Shortcut> qbScList = Database.QBoxItems.Root.FindAllShortcutByFileName(path, true);
 						Shortcut qbSc = null;
 						// Only a copy in the folder currently loaded in the list view is moved;
 						// copies in other folders are ignored.
@@ -1362,18 +1353,18 @@ namespace Linker.CustomControls
 						}
 						if (qbSc != null)
 						{
-							QC.MoveFromQBoxToXBox(qbSc);
+							Database.MoveFromQBoxToXBox(qbSc);
 							continue;
 						}
 						else
 						{
-							Shortcut xbsc = QC.XBoxItems.Shortcuts.FindByFileName(path);
+							Shortcut xbsc = Database.XBoxItems.Shortcuts.FindByFileName(path);
 							// A path already in the ignore box is skipped; only new paths are
 							// added.
 							if (xbsc == null)
 							{
 								Shortcut newXboxScut = new Shortcut(path, ShortcutType.Xbox);
-								QC.XBoxItems.Shortcuts.Add(newXboxScut, true, ShortcutType.Xbox, false, UpdateActions.None);
+								Database.XBoxItems.Shortcuts.Add(newXboxScut, true, ShortcutType.Xbox, false, UpdateActions.None);
 								LogManager.GetInstance().SaveUserLog(LogUser.ActionType.XBOX_CREATE, newXboxScut.GetFileName(), newXboxScut.FileName, newXboxScut.Name);
 							}
 						}
@@ -1475,14 +1466,6 @@ namespace Linker.CustomControls
 		}
 
 		/// <summary>
-		/// The name FrmExplorer uses for ShowNodeContent.
-		/// </summary>
-		internal void DisplayItemsOfSelectedNode(TreeNode tn)
-		{
-			ShowNodeContent(tn);
-		}
-
-		/// <summary>
 		/// Rebuilds all nodes from the database objects, as LoadItems does, and selects again the
 		/// node at the full path of the given one (the root when it is gone).
 		/// </summary>
@@ -1516,18 +1499,18 @@ namespace Linker.CustomControls
 						#region Add Root, Qbox and QFolders
 						TreeNode tn = new TreeNode();
 						tn.Text = LinkerUtil.General.ApplicationName;
-						tn.Name = QC.QBoxItems.Root.Name;
-						tn.Tag = QC.QBoxItems.Root;
+						tn.Name = Database.QBoxItems.Root.Name;
+						tn.Tag = Database.QBoxItems.Root;
 						// Each model object keeps its tree node so other code can reach it, for
 						// example for drops and selection.
-						QC.QBoxItems.Root.MyTreeNode = tn;
+						Database.QBoxItems.Root.MyTreeNode = tn;
 						tn.ImageIndex = 5;
 						tn.SelectedImageIndex = 5;
 						Nodes.Add(tn);
 
 						// add qboxes
-						if (QC.QBoxItems.Root.ChildFolders.Count > 0)
-							AddQBoxFoldersToTreeView(tn, QC.QBoxItems.Root);
+						if (Database.QBoxItems.Root.ChildFolders.Count > 0)
+							AddQBoxFoldersToTreeView(tn, Database.QBoxItems.Root);
 						this.SelectedNode = tn;
 						this.Nodes[0].Expand();
 						this.Sort();
@@ -1537,12 +1520,12 @@ namespace Linker.CustomControls
 						TreeNode tnXBox = new TreeNode();
 						tnXBox.Text = AppResources.jw();
 						tnXBox.Name = "XBox";
-						tnXBox.Tag = QC.XBoxItems;
+						tnXBox.Tag = Database.XBoxItems;
 						tnXBox.ImageIndex = 1;
 						tnXBox.SelectedImageIndex = 1;
 						tnXBox.ToolTipText = AppResources.ot();
 						Nodes.Add(tnXBox);
-						QC.XBoxItems.MyTreeNode = tnXBox;
+						Database.XBoxItems.MyTreeNode = tnXBox;
 						#endregion
 
 						#region Add Search Items
@@ -1550,14 +1533,14 @@ namespace Linker.CustomControls
 						TreeNode tnSearch = new TreeNode();
 						tnSearch.Text = AppResources.ni();
 						tnSearch.Name = "Search";
-						tnSearch.Tag = QC.SearchItems;
+						tnSearch.Tag = Database.SearchItems;
 						tnSearch.ImageIndex = 6;
 						tnSearch.SelectedImageIndex = 6;
 						tnSearch.ToolTipText = AppResources.ld();
 						Nodes.Add(tnSearch);
 
-						QC.SearchItems.MyTreeNode = tnSearch;
-						QC.SearchItems.MyTreeView = this;
+						Database.SearchItems.MyTreeNode = tnSearch;
+						Database.SearchItems.MyTreeView = this;
 
 						#endregion
 
@@ -1566,19 +1549,19 @@ namespace Linker.CustomControls
 						TreeNode tnFolderless = new TreeNode();
 						tnFolderless.Text = AppResources.ph();
 						tnFolderless.Name = "Folderless";
-						tnFolderless.Tag = QC.FolderlessItems;
+						tnFolderless.Tag = Database.FolderlessItems;
 						tnFolderless.ImageIndex = 5;
 						tnFolderless.SelectedImageIndex = 5;
 						tnFolderless.ToolTipText = AppResources.lb();
 						Nodes.Add(tnFolderless);
 
-						QC.FolderlessItems.MyTreeNode = tnFolderless;
-						QC.FolderlessItems.MyTreeView = this;
+						Database.FolderlessItems.MyTreeNode = tnFolderless;
+						Database.FolderlessItems.MyTreeView = this;
 
 						// Untagged items reuse the folderless node; there is no separate untagged
 						// node.
-						QC.UntaggedItems.MyTreeNode = tnFolderless;
-						QC.UntaggedItems.MyTreeView = this;
+						Database.UntaggedItems.MyTreeNode = tnFolderless;
+						Database.UntaggedItems.MyTreeView = this;
 
 						#endregion
 					}
@@ -1814,7 +1797,7 @@ namespace Linker.CustomControls
 					// The tag is stripped from shortcuts in all folders (searched recursively),
 					// the inbox, the ignore box and folderless items before the tag itself is
 					// deleted.
-					QFolder qf = QC.QBoxItems.Root;
+					QFolder qf = Database.QBoxItems.Root;
 					List<string> searchTags = new List<string>();
 					searchTags.Add(deleteTag);
 					List<Shortcut> foundItems = qf.FindAllShortcutsByTags(searchTags, true);
@@ -1823,23 +1806,23 @@ namespace Linker.CustomControls
 						s.RemoveTag(deleteTag);
 					}
 					
-					foundItems = QC.InboxItems.Shortcuts.FindAllByTags(searchTags);
+					foundItems = Database.InboxItems.Shortcuts.FindAllByTags(searchTags);
 					foreach (Shortcut s in foundItems)
 					{
 						s.RemoveTag(deleteTag);
 					}
-					foundItems = QC.XBoxItems.Shortcuts.FindAllByTags(searchTags);
+					foundItems = Database.XBoxItems.Shortcuts.FindAllByTags(searchTags);
 					foreach (Shortcut s in foundItems)
 					{
 						s.RemoveTag(deleteTag);
 					}
-					foundItems = QC.FolderlessItems.Shortcuts.FindAllByTags(searchTags);
+					foundItems = Database.FolderlessItems.Shortcuts.FindAllByTags(searchTags);
 					foreach (Shortcut s in foundItems)
 					{
 						s.RemoveTag(deleteTag);
 					}
-					QC.Tags.Remove(deleteTag);
-					QC.RemoveFromDatabase(deleteTag);
+					Database.Tags.Remove(deleteTag);
+					Database.RemoveFromDatabase(deleteTag);
 					MyTagList.Items[index].Remove();
 				}
 				MyTagList.Focus();

@@ -396,7 +396,7 @@ namespace Linker.Forms {
                             // Redraws the main tree's current node so the new shortcut shows up
                             // there at once. This is skipped when nothing is selected.
                             if( SmartQDatabase.SmartQDatabase.GetInstance().QBoxItems.MyTreeView.SelectedNode != null ) {
-                                SmartQDatabase.SmartQDatabase.GetInstance().QBoxItems.MyTreeView.DisplayItemsOfSelectedNode( SmartQDatabase.SmartQDatabase.GetInstance().QBoxItems.MyTreeView.SelectedNode );
+                                SmartQDatabase.SmartQDatabase.GetInstance().QBoxItems.MyTreeView.ShowNodeContent( SmartQDatabase.SmartQDatabase.GetInstance().QBoxItems.MyTreeView.SelectedNode );
                             }
 
                             isShortcutAdded = true;
@@ -456,7 +456,7 @@ namespace Linker.Forms {
                             } else {
                                 // Without tags, the main tree shows the untagged items node,
                                 // whatever node was selected before.
-                                SmartQDatabase.SmartQDatabase.GetInstance().QBoxItems.MyTreeView.DisplayItemsOfSelectedNode( SmartQDatabase.SmartQDatabase.GetInstance().QBoxItems.MyTreeView.Nodes[QBox.NODE_UNTAGGED_ITEMS] );
+                                SmartQDatabase.SmartQDatabase.GetInstance().QBoxItems.MyTreeView.ShowNodeContent( SmartQDatabase.SmartQDatabase.GetInstance().QBoxItems.MyTreeView.Nodes[QBox.NODE_UNTAGGED_ITEMS] );
                             }
 
                             isShortcutAdded = true;
@@ -482,7 +482,7 @@ namespace Linker.Forms {
                             LogManager.GetInstance().SaveUserLog( LogUser.ActionType.QUICKLINKS_CREATE, findShortcut.GetFileName(), findShortcut.FileName, findShortcut.Name );
 
                             if( SmartQDatabase.SmartQDatabase.GetInstance().QBoxItems.MyTreeView.SelectedNode != null ) {
-                                SmartQDatabase.SmartQDatabase.GetInstance().QBoxItems.MyTreeView.DisplayItemsOfSelectedNode( SmartQDatabase.SmartQDatabase.GetInstance().QBoxItems.MyTreeView.SelectedNode );
+                                SmartQDatabase.SmartQDatabase.GetInstance().QBoxItems.MyTreeView.ShowNodeContent( SmartQDatabase.SmartQDatabase.GetInstance().QBoxItems.MyTreeView.SelectedNode );
                             }
 
                             isShortcutAdded = true;
@@ -507,7 +507,7 @@ namespace Linker.Forms {
                             LogManager.GetInstance().SaveUserLog( LogUser.ActionType.QUICKLINKS_CREATE, findShortcut.GetFileName(), findShortcut.FileName, findShortcut.Name );
 
                             if( SmartQDatabase.SmartQDatabase.GetInstance().QBoxItems.MyTreeView.SelectedNode != null ) {
-                                SmartQDatabase.SmartQDatabase.GetInstance().QBoxItems.MyTreeView.DisplayItemsOfSelectedNode( SmartQDatabase.SmartQDatabase.GetInstance().QBoxItems.MyTreeView.SelectedNode );
+                                SmartQDatabase.SmartQDatabase.GetInstance().QBoxItems.MyTreeView.ShowNodeContent( SmartQDatabase.SmartQDatabase.GetInstance().QBoxItems.MyTreeView.SelectedNode );
                             }
 
                             isShortcutAdded = true;
@@ -532,10 +532,8 @@ namespace Linker.Forms {
         private void listView1_ColumnClick( object sender, ColumnClickEventArgs e ) {
             // Clicking the sorted column again flips its direction. Clicking another column sorts
             // it ascending.
-            ColumnClickEventArgs ccE = e;
-
             // Determine if clicked column is already the column that is being sorted.
-            if( ccE.Column == this.mClsListViewColumnSorter.SortColumn ) {
+            if( e.Column == this.mClsListViewColumnSorter.SortColumn ) {
                 // Reverse the current sort direction for this column.
                 if( this.mClsListViewColumnSorter.SortOrder == SortOrder.Ascending ) {
                     this.mClsListViewColumnSorter.SortOrder = SortOrder.Descending;
@@ -736,13 +734,11 @@ namespace Linker.Forms {
         /// Only the headers are custom drawn. Rows and cells use the default drawing.
         /// </summary>
         private void listView1_DrawItem( object sender, DrawListViewItemEventArgs e ) {
-            DrawListViewItemEventArgs de = e;
-            de.DrawDefault = true;
+            e.DrawDefault = true;
         }
 
         private void listView1_DrawSubItem( object sender, DrawListViewSubItemEventArgs e ) {
-            DrawListViewSubItemEventArgs de = e;
-            de.DrawDefault = true;
+            e.DrawDefault = true;
         }
 
         /// <summary>

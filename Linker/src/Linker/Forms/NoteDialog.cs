@@ -64,7 +64,7 @@ namespace Linker.Forms
 			this.firstTextBox.BackColor = Color.White;
 			this.firstTextBox.BorderStyle = BorderStyle.FixedSingle;
 			this.firstTextBox.Name = StringTable.Q00_55;
-			this.firstTextBox.KeyUp += new KeyEventHandler(this.Button2_KeyUp);
+			this.firstTextBox.KeyUp += new KeyEventHandler(this.FirstTextBox_KeyUp);
 			// 
 			// cancelButton
 			// 
@@ -88,7 +88,7 @@ namespace Linker.Forms
 			this.searchTextBox.AutoCompleteSource = AutoCompleteSource.CustomSource;
 			this.searchTextBox.BorderStyle = BorderStyle.FixedSingle;
 			this.searchTextBox.Name = StringTable.Q00_76;
-			this.searchTextBox.TextChanged += new EventHandler(this.TextBox2_TextChanged);
+			this.searchTextBox.TextChanged += new EventHandler(this.SearchTextBox_TextChanged);
 			this.searchTextBox.KeyUp += (object sender, KeyEventArgs e) => {
 				if (e.KeyCode == Keys.Down || e.KeyCode == Keys.Right) {
 					if (suggestionsListBox.Visible) {
@@ -201,7 +201,7 @@ namespace Linker.Forms
 			this.Close();
 		}
 
-		void TextBox2_TextChanged(object sender, EventArgs e)
+		void SearchTextBox_TextChanged(object sender, EventArgs e)
 		{
 			// An empty box clears the word state so no stale suggestions stay visible.
 			if (searchTextBox.Text.Length == 0) {
@@ -251,8 +251,7 @@ namespace Linker.Forms
 			using (Graphics g = Graphics.FromHwnd(tb.Handle)) {
 				// Only text before the caret is measured, so the list follows the caret rather
 				// than the end of the text.
-				SizeF size = g.MeasureString(tb.Text.Substring(0, tb.SelectionStart), tb.Font);
-				return size;
+				return g.MeasureString(tb.Text.Substring(0, tb.SelectionStart), tb.Font);
 			}
 		}
 
@@ -288,11 +287,10 @@ namespace Linker.Forms
 
 		void WordChoice_KeyUp(object sender, KeyEventArgs e)
 		{
-			// 13 is Enter and 27 is Escape.
-			if (e.KeyValue == 13 && suggestionsListBox.Visible) {// enter
+			if (e.KeyCode == Keys.Enter && suggestionsListBox.Visible) {
 				InsertValueOnTextBox();
 			}
-			if (e.KeyValue == 27) {//esc
+			if (e.KeyCode == Keys.Escape) {
 				searchTextBox.Focus();
 				suggestionsListBox.Visible = false;
 			}
@@ -335,7 +333,7 @@ namespace Linker.Forms
 			}
 		}
 
-		void Button2_KeyUp(object sender, KeyEventArgs e)
+		void FirstTextBox_KeyUp(object sender, KeyEventArgs e)
 		{
 			// Enter and Escape act only while no suggestion list is open, so those keys do not
 			// close the dialog while a suggestion is being picked.

@@ -10,7 +10,7 @@ namespace Linker.Forms
 	public class ProgressDialog : Form
 	{
 		/// <summary>
-		/// Its app field is polled by the timer to decide whether the bar should advance.
+		/// Its importWorker is polled by the timer to decide whether the bar should advance.
 		/// </summary>
 		private FrmTrayBar frmTrayBar;
 		private bool useFree;
@@ -106,7 +106,7 @@ namespace Linker.Forms
 			this.animationTimer.Tick += (object sender, EventArgs e) => {
 				if (useFree)
 					return;
-				if (frmTrayBar.app != null && frmTrayBar.app.IsBusy) {
+				if (frmTrayBar.importWorker != null && frmTrayBar.importWorker.IsBusy) {
 					if (progressBar.Value < progressBar.Maximum) {
 						progressBar.Value += 1;
 					} else {
