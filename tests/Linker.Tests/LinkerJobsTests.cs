@@ -376,9 +376,12 @@ namespace Linker.Tests
         [Fact]
         public void WatchedFolderRemovedWhileClosedIsListedAndDropped()
         {
-            WatchTestFolder();
+            // Made while no monitor runs, so no watcher thread adds the folder to the settings while
+            // this thread uses them (SourceFoldersSettings shares one connection).
+            app.Ui(() => app.Tray.StopMonitor());
             string gone = Path.Combine(app.Watched, "gone");
             Directory.CreateDirectory(gone);
+            WatchTestFolder();
             SourceFoldersSettings settings = new SourceFoldersSettings(app.Tray.DatabasePath, string.Empty);
             SourceFoldersSettings.SourceFolderItemList list = settings.LoadWatchedFolders(app.Tray.DatabasePath);
             list.Add(new SourceFoldersSettings.SourceFolderItem(gone));
